@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public partial class CivilizationParallax : MonoBehaviour
+{
+
+    [Header("Control Options")]
+    [Range(-10, 10)]
+    public float parallaxLayer;
+
+    public void Awake()
+    {
+       interiorCamera = GameObject.Find("InteriorCamera");
+    }
+
+    private void LateUpdate()
+    {
+       // An x of 0 means not yet captured. Capture waits until the camera is above y = 70, so the
+       // reference point is taken once the interior view is in place.
+       if (initialCameraPosition.x == 0)
+       {
+	        if (interiorCamera.transform.position.y > 70)
+	        {
+	            initialCameraPosition = interiorCamera.transform.position;
+	            initialPosition = transform.position;
+	        }
+       }
+       else
+       {
+	       // A larger parallaxLayer means less movement, e.g. 2 moves at half the camera's speed.
+	       // A value of 0 divides by zero.
+	       transform.position = initialPosition + ((interiorCamera.transform.position - initialCameraPosition) / parallaxLayer);
+       }
+    }
+}
