@@ -15,6 +15,7 @@ public partial class CaveSpawnPointBehavior : MonoBehaviour {
     private float chunkXScale = 1f;
     private float chunkYScale = 1f;
     public bool receivedParentScale;
+    private GameObject previousCaveFound;
 
     /// <summary>
     /// Angle handed to SpawnCave, corrected for a chunk mirrored by negative scale; a flipped Y

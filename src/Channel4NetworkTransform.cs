@@ -26,6 +26,8 @@ public partial class Channel4NetworkTransform : NetworkBehaviour
     private int framesInSamePos;
 
     [SerializeField] private float syncAngularVel;
+    [SerializeField] private Vector2 syncVel;
+    private Vector3 previousPos;
 
 
     void Start()

@@ -7,6 +7,7 @@ public partial class ChatIconBehavior : MonoBehaviour {
     /// </summary>
     public Transform playerTransform;
     private float xScale;
+    private Vector3 myLocalScale;
 	
 	void Awake () {
         myLocalScale = transform.localScale;

@@ -14,6 +14,7 @@ public partial class CivilizationAggro : NetworkBehaviour
     private bool firedEvent;
 
     private Coroutine FollowPlayerRoutine;
+    private GameObject interactableSub;
 
     // Use this for initialization
     void Start()

@@ -36,6 +36,7 @@ public partial class CivilizationDialog : NetworkBehaviour
     public bool noMoreChat;
     [SerializeField]
     private bool foundMyPlayer;
+    private List<GameObject> foundPlayers;
 
     [Header("Adjustable Settings")]
     public PlayerNetworking.ChatMessageType myMessageType = PlayerNetworking.ChatMessageType.ATLANTEAN;

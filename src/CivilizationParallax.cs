@@ -6,6 +6,9 @@ public partial class CivilizationParallax : MonoBehaviour
     [Header("Control Options")]
     [Range(-10, 10)]
     public float parallaxLayer;
+    private GameObject interiorCamera;
+    private Vector3 initialCameraPosition;
+    private Vector3 initialPosition;
 
     public void Awake()
     {

@@ -5,6 +5,7 @@ public class CivilizationRigger : MonoBehaviour {
 	public bool randomChanceToSpawn;
     [Range(0, 1)]
     public  float chanceToSpawnPrefab = 0.5f;
+	public GameObject myPrefab;
 
 	// Use this for initialization
 	public virtual void Awake () {

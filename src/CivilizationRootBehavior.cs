@@ -8,6 +8,7 @@ public partial class CivilizationRootBehavior : MonoBehaviour {
 	[Header("Properties to watch for debugging")]
 	[SerializeField] CivilizationRigger[] foundRiggers;
 	[SerializeField] bool isServerOrig;
+	private List<GameObject> spawnedObjs = new List<GameObject>();
 
 	// Use this for initialization
 	void Start () {

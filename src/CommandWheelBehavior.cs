@@ -27,6 +27,8 @@ public partial class CommandWheelBehavior : MonoBehaviour {
 	public CommandWheelMessages commandWheelMessages;
 
 	public NPC_ControllerBehavior npcController;
+	public GameObject myPowerUpWheel;
+	public GameObject myPowerDownWheel;
 
 	public enum Commands {MoreWeapons, LessWeapons, MoreShields, LessShields, MoreEngines, LessEngines, MoreLights, LessLights, Fight, Repair, Heal, EMP, Reload, ManWeapons, Compliment, Insult};
 

@@ -5,6 +5,7 @@ public partial class CurrentLineBehavior : MonoBehaviour {
 	public float parentAngle;
 
 	public float pushVel = 15f;
+	private Vector2 normPushDir;
 
 	/// <summary>
 	/// Enter and Stay both push, so a body is pushed on the frame it enters too.

@@ -3,6 +3,7 @@ using UnityEngine.Networking;
 
 public partial class CurtainBehavior : MonoBehaviour {
     Animator anim;
+    GameObject onlineMenuCanvas;
 
     // Start is called before the first frame update
     void Start() {

@@ -13,6 +13,7 @@ public partial class CustomGameOptionsPanelBehavior : MonoBehaviour {
 	public Toggle botPlayerToggle;
 	public Toggle safeDynamiteToggle;
 	public Toggle startWithBackpacksToggle;
+	public List<GameObject> interactableElements; // 0 fuel, 1 ammo, 2 health, 3 hull sliders
 	bool isServerOrig = false;
 
 	// Use this for initialization

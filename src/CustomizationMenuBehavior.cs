@@ -5,6 +5,7 @@ using UnityEngine.Networking;
 public partial class CustomizationMenuBehavior : MonoBehaviour {
 
 	public AudioSource curtainSound;
+	private GameObject curtains;
 
 	/// <summary>
 	/// Plays the opening curtain animation and sound on entering the room.

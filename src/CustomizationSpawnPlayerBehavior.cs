@@ -1,6 +1,7 @@
 using UnityEngine;
 
 public partial class CustomizationSpawnPlayerBehavior : MonoBehaviour {
+	public GameObject playerPrefab;
 
 	// Use this for initialization
 	void Start () {

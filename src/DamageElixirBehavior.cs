@@ -15,7 +15,7 @@ public class DamageElixirBehavior : PickupParent {
 	{
 		base.PickUpObject(playerPickingUp);
 		// Every client hides the elixir; only the picker applies the boost.
-		CallRpcPickUpElixir(playerPickingUp);
+		RpcPickUpElixir(playerPickingUp);
 	}
 
 

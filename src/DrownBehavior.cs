@@ -20,6 +20,12 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
     private Collider2D[] collisions; //represents colliders players body is overlapping
     public bool isMyPlayer;
     private HealthImageBehavior heartUI;
+    private GameObject player;
+    public GameObject pointCheckerPrefab;
+    public Vector3 ulPointOffset;
+    public Vector3 brPointOffset;
+    private GameObject ulPointObj;
+    private GameObject brPointObj;
 
     //water effect additions
     public int waterType; //holds the type of water (normal, jellyfish, mummified)
@@ -55,6 +61,7 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
     public Image heatSickOverlay;
     public Image madnessOverlay;
     public Image timeSickOverlay;
+    public GameObject[] afflictionFaces; // at least 11
 
     //afflicting hud sounds
     public AudioSource afflictionSound;

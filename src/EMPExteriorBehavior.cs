@@ -8,6 +8,9 @@ public partial class EMPExteriorBehavior : NetworkBehaviour
     public float fadeSpeed = 1f;
     public float timeBetweenDamage = 0.3f;
     public bool followSubmarine = true;
+    public Vector3 minScale;
+    public Vector3 maxScale;
+    public GameObject radiusObj;
 
     private float damageTimer;
     private bool reachedMaxSize;

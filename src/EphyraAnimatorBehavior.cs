@@ -4,7 +4,7 @@ using UnityEngine.Networking;
 public class EphyraAnimatorBehavior : MonoBehaviour
 {
 
-    public EphyraEnemyBehavior ephyraParentBehavior;
+    public EphyraAttackBehavior ephyraParentBehavior;
 
     /// <summary>
     /// Called from an animation event on the attack clip; it does nothing if the parent reference

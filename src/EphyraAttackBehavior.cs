@@ -12,6 +12,8 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
     public AudioSource growlSound;
     public Rigidbody2D myRB;
     public LooseFollowBehavior myFollowBehavior;
+    public GameObject projectileDamage;
+    public GameObject projectileShortout;
 
     [Header("Control Options")]
     public float rotationTimeBetweenEnergySpawns = 1f;
@@ -37,6 +39,7 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
     private bool playerIsServer;
     private float startingHealth;
     private bool isAttacking;
+    private bool shootEventFired;
 
     private static int kRpcRpcStartAttackAnimation;
 
@@ -129,11 +132,31 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
         }
     }
 
+    /// <summary>
+    /// The attack animation's shoot event (EphyraAnimatorBehavior.ShootEvent): ends the current
+    /// attack's wind-up, so that attack spawns its projectiles now, once; otherwise it does nothing.
+    /// </summary>
+    public void ShootProjectiles()
+    {
+        shootEventFired = true;
+    }
+
+    // The wind-up lasts until the shoot event, or waitTimeForAnimation if the event never comes.
+    IEnumerator WaitForWindUp()
+    {
+        shootEventFired = false;
+        float endTime = Time.time + waitTimeForAnimation;
+        while (!shootEventFired && Time.time < endTime)
+        {
+            yield return null;
+        }
+    }
+
     IEnumerator RadialAttack()
     {
         CallRpcStartAttackAnimation();
         // Waits for the attack animation's wind-up before any projectile appears.
-        yield return new WaitForSeconds(waitTimeForAnimation);
+        yield return StartCoroutine(WaitForWindUp());
 
         // Loop through our list of electricity spawn points to spawn
         Transform[] spawnPointList = electricitySpawnPoints;
@@ -155,7 +178,7 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
         List<GameObject> projectiles = new List<GameObject>();
         CallRpcStartAttackAnimation();
 
-        yield return new WaitForSeconds(waitTimeForAnimation);
+        yield return StartCoroutine(WaitForWindUp());
 
         Transform[] spawnPointList = electricitySpawnPoints;
         for (int i = 0; i < spawnPointList.Length; i++)
@@ -180,7 +203,7 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
     {
         CallRpcStartAttackAnimation();
 
-        yield return new WaitForSeconds(waitTimeForAnimation);
+        yield return StartCoroutine(WaitForWindUp());
 
         // Oscillation is turned off during the spin so follow motion does not fight the torque.
         myFollowBehavior.oscillate = false;

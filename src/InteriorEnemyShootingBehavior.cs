@@ -9,6 +9,11 @@ public partial class InteriorEnemyShootingBehavior : MonoBehaviour {
     public Animator myAnimator;
     public CircleCollider2D myMouth;
     public bool reverseDirection;
+    public GameObject myParent;
+    public GameObject projectile;
+    private GameObject myTarget;
+    private Vector3 projectileLeft;
+    private Vector3 projectileRight;
 
     public bool canShoot = true;
 

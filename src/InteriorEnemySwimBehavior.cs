@@ -53,6 +53,14 @@ public partial class InteriorEnemySwimBehavior : NetworkBehaviour {
     private bool reverseFlip;
 
     private bool injected;
+    public GameObject myTarget;
+    private Vector3 targetLocation;
+    private Vector3 rightXScale;
+    private Vector3 leftXScale;
+    private Vector3 inverseRightXScale;
+    private Vector3 inverseLeftXScale;
+    public GameObject breakObj;
+    public GameObject targetSubTentacle;
 
     private void Awake()
     {
@@ -415,4 +423,5 @@ public partial class InteriorEnemySwimBehavior : NetworkBehaviour {
     }
 
     private void UNetVersion() { }
+    public bool Networkaggroed { get { return aggroed; } set { SetSyncVar(value, ref aggroed, 2u); } }
 }

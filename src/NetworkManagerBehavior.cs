@@ -37,6 +37,8 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     public static short myPlayerControllerID;
     public static PlayerNetworking myPlayerNetworking;
     public static PlayerNetworkingChannel4 myChannel4Networking;
+    public static GameObject myLocalPlayer;
+    public static GameObject myPlayerListingButton;
 
     public static NetworkInstanceId myPlayerID;
 
@@ -486,10 +488,31 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
             useUnityMatchmaking = false;
             Debug.Log("Starting LAN Client. Host Private IP: " + hostPrivateIP);
             Debug.Log("Starting LAN Client. Host Private IPv6: " + hostPrivateIPv6);
-            StartClientAll(hostPrivateIP, hostPrivateIP, 0, 7777, NetworkID.Invalid, hostPrivateIPv6, hostPrivateIPv6, null, string.Empty, 0, 0);
+            StartClientAll(hostPrivateIP, hostPrivateIP, 7777, 0, NetworkID.Invalid, hostPrivateIPv6, hostPrivateIPv6, null, string.Empty, 0, 0);
         } else {
             //if we are joining midgame and we haven't recieved a "ready" packet from the host, we should wait to attempt to join to avoid "cold joining".
             StartCoroutine(DeferStartingClientForMidGameJoining(false));
+        }
+    }
+
+    /// <summary>
+    /// Joins the host whose GUID and addresses the Steam lobby left in the host fields: by its
+    /// match when matchmaking is stable (OnMatchList), else without relay.
+    /// </summary>
+    /// <param name="waitForMidGameReady">True defers a mid-game join until the host is ready; the deferral then calls with false.</param>
+    public void StartClientFromSteamLobby(bool waitForMidGameReady) {
+        if (waitForMidGameReady && MidGameJoiningHandler.singleton != null && MidGameJoiningHandler.singleton.joiningMidgame && !MidGameJoiningHandler.readyToJoin) {
+            StartCoroutine(DeferStartingClientForMidGameJoining(true));
+            return;
+        }
+        Debug.Log("Starting Steam lobby client. Host GUID: " + hostGUID);
+        if (useUnityMatchmaking) {
+            if (matchMaker == null) {
+                matchMaker = gameObject.AddComponent<NetworkMatch>();
+            }
+            matchMaker.ListMatches(0, 20, string.Empty, false, 0, 0, OnMatchList);
+        } else {
+            ConnectWithoutRelay();
         }
     }
 
@@ -812,6 +835,15 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         return new string(IPReadOut);
     }
 
+    private string getLocalIPv6() {
+        foreach (IPAddress address in Dns.GetHostEntry(Dns.GetHostName()).AddressList) {
+            if (address.AddressFamily == AddressFamily.InterNetworkV6 && !address.IsIPv6LinkLocal) {
+                return address.ToString();
+            }
+        }
+        return null;
+    }
+
     private IEnumerator CheckForMiscellaneousOnlineConnectionTimeout() {
         int numTimesIeratorWasRun = 0;
         // A single 20-second wait, not a loop, so the counter always logs 1.
@@ -876,7 +908,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     }
 
     public IEnumerator CheckForLeaveCave() {
-        while (AIDMBehavior.inCave) {
+        while (AIDirectorBehavior.inCave) {
             // Only the server moves bots and fires LeaveCave, and only while the sub has engine
             // power. On clients this loop just polls until inCave goes false.
             if (myPlayerNetworking != null && myPlayerNetworking.isServer && GameControllerBehavior.subStats != null &&
@@ -1278,7 +1310,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
             foreach (var connection in NetworkServer.connections) {
                 try {
                     if (connection != null && connection.isConnected) {
-                        connection.DisconnectConnection();
+                        connection.Disconnect();
                     }
                 } catch (Exception e) {
                     Debug.LogError("Caught exception running CleanupConnectionsPrirenoMethod for each connection in NetworkServer.connections: " + e.Message);

@@ -24,6 +24,12 @@ public partial class PlayMenuManagerBehavior : MonoBehaviour
     private bool usePassword;
 
     private CSteamID mySteamID; //needed to check if steam is in an online state or not
+    private GameObject curtains;
+    private GameObject joinPanel;
+    private GameObject hostPanel;
+    private GameObject hostOnlineButton;
+    private GameObject passwordButton;
+    private GameObject PickNetworkInterface;
 
     //Finds the correct panels, sets them to inactive, and finds the Curtains
     void Start ()

@@ -31,6 +31,8 @@ public partial class eldritchStaffProjectileBehavior : MonoBehaviour
     private Collider2D[] colls;
     private Collider2D[] targetColls;
     private NetworkInstanceId playerId;
+    private GameObject target;
+    private Vector3 direction;
 
     private HashSet<string> interactableObjects = new HashSet<string> {"InteractableWall", "InteractableGround", "Ground", "Wall", "GroundAngle", "InteriorEnemy" };
 

@@ -1,0 +1,6 @@
+// How the holding arm moves with a weapon.
+public enum ArmInteraction
+{
+	aim,
+	swing
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BottomChunkLoadTriggerBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

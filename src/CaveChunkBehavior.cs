@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CaveChunkBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

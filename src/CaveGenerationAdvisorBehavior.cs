@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CaveGenerationAdvisorBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

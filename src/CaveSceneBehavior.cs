@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CaveSceneBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

@@ -1,0 +1,4 @@
+public static class Censor {
+
+	public static bool allowSwearWords = true;
+}

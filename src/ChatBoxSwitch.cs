@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ChatBoxSwitch : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GoldControllerBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

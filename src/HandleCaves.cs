@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HandleCaves : MonoBehaviour {
+
+	public bool inCave;
+}

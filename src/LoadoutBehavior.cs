@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoadoutBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

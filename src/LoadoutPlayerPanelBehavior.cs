@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoadoutPlayerPanelBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

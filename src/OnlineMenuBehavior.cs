@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OnlineMenuBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

@@ -1,0 +1,5 @@
+public static class ParticleFactory {
+
+	public static void Initialize () {
+	}
+}

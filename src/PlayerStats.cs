@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerStats : MonoBehaviour {
+
+	public string player_name = string.Empty;
+}

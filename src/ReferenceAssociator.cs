@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ReferenceAssociator : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

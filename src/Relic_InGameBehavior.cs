@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Relic_InGameBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SetSortingLayer : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

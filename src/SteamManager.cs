@@ -1,0 +1,10 @@
+using UnityEngine;
+using Steamworks;
+
+public class SteamManager : MonoBehaviour {
+	public static bool Initialized;
+
+	void Awake() {
+		Initialized = SteamAPI.Init();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TopChunkLoadTriggerBehavior : MonoBehaviour {
+
+	public static void ClearAllStatics () {
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TorpedoDispenserBehavior : MonoBehaviour {
+
+	public int numTorpedoes;
+}

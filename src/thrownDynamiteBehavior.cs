@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Thrown dynamite: flies toward the aim point, and when its fuse burns down hurts what is around it.
+public class thrownDynamiteBehavior : MonoBehaviour
+{
+	public GameObject myPlayer;
+	public bool isMyPlayer;
+	public float throwSpeed = 8f;
+	public float fuseTime = 2f;
+	public float blastRadius = 2f;
+	public int damage = 5;
+
+	void Start()
+	{
+		Invoke("Explode", fuseTime);
+	}
+
+	// aim is a world point; the dynamite starts where it was thrown, so every machine computes the same push.
+	public void AddForce(Vector2 aim)
+	{
+		Rigidbody2D rb = GetComponent<Rigidbody2D>();
+		if (rb != null)
+		{
+			rb.velocity = ((Vector3)aim - transform.position).normalized * throwSpeed;
+		}
+	}
+
+	void Explode()
+	{
+		bool safe = GameControllerBehavior.gameSessionOptions != null && GameControllerBehavior.gameSessionOptions.safeDynamite;
+		List<IDamageable> hit = new List<IDamageable>();
+		foreach (Collider2D coll in Physics2D.OverlapCircleAll(transform.position, blastRadius))
+		{
+			if (safe && (coll.gameObject.tag == "Player" || coll.gameObject.tag == "NPCPlayer"))
+			{
+				continue;
+			}
+			IDamageable damageable = coll.GetComponent<IDamageable>();
+			if (damageable != null && !hit.Contains(damageable))
+			{
+				hit.Add(damageable);
+				damageable.ApplyDamage(damage, isMyPlayer, transform.position, gameObject, false);
+			}
+		}
+		Destroy(gameObject);
+	}
+}

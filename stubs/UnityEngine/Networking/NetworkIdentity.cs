@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.Networking.NetworkIdentity and NetworkInstanceId (UNET, not rebuilt): an object's id and its server/client/local-player state in one process.
+namespace UnityEngine.Networking {
+	public struct NetworkInstanceId {
+		readonly uint m_Value;
+		public NetworkInstanceId(uint value) { m_Value = value; }
+		public uint Value { get { return m_Value; } }
+		public static readonly NetworkInstanceId Invalid = new NetworkInstanceId(uint.MaxValue);
+		public static bool operator ==(NetworkInstanceId c1, NetworkInstanceId c2) { return c1.m_Value == c2.m_Value; }
+		public static bool operator !=(NetworkInstanceId c1, NetworkInstanceId c2) { return c1.m_Value != c2.m_Value; }
+		public override bool Equals(object obj) { return obj is NetworkInstanceId && ((NetworkInstanceId)obj).m_Value == m_Value; }
+		public override int GetHashCode() { return (int)m_Value; }
+		public override string ToString() { return m_Value.ToString(); }
+	}
+
+	public class NetworkIdentity : MonoBehaviour {
+		NetworkInstanceId m_NetId;
+		bool onServer, startedServer, startedClient, startedLocal;
+		// Scene objects are reset when the server stops; objects given to NetworkServer.Spawn are destroyed.
+		internal bool sceneObject = true;
+
+		public NetworkInstanceId netId { get { return m_NetId; } }
+		public bool isServer { get { return onServer && NetworkServer.active; } }
+		public bool isClient { get { return m_NetId.Value != 0 && NetworkClient.active; } }
+		public bool isLocalPlayer { get; internal set; }
+		public bool hasAuthority { get { return isServer || isLocalPlayer; } }
+		public NetworkConnection connectionToClient { get; internal set; }
+
+		// A clone made by Instantiate carries its original's state: drop it.
+		void Awake() { if (m_NetId.Value != 0 && NetworkServer.Find(m_NetId) != this) Clear(); }
+
+		// A scene object is spawned when it starts on a running server or client, as UNET spawns scene objects.
+		void Start() { if (NetworkServer.active || NetworkClient.active) Register(NetworkServer.active); }
+
+		internal void Register(bool server) {
+			if (m_NetId.Value == 0) m_NetId = NetworkServer.Add(this);
+			onServer |= server;
+			NetworkBehaviour[] bs = GetComponents<NetworkBehaviour>();
+			if (isServer && !startedServer) { startedServer = true; foreach (var b in bs) b.OnStartServer(); }
+			if (NetworkClient.active && !startedClient) { startedClient = true; foreach (var b in bs) b.OnStartClient(); }
+			if (isLocalPlayer && !startedLocal) { startedLocal = true; foreach (var b in bs) b.OnStartLocalPlayer(); }
+		}
+
+		internal void Clear() {
+			m_NetId = default(NetworkInstanceId);
+			onServer = startedServer = startedClient = startedLocal = isLocalPlayer = false;
+			connectionToClient = null;
+			sceneObject = true;
+		}
+	}
+}

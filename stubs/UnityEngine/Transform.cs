@@ -1,0 +1,87 @@
+// Stand-in for UnityEngine.Transform (Unity engine, not rebuilt): local TRS, hierarchy, world values composed from the parents.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component
+	{
+		internal readonly List<Transform> children = new List<Transform>();
+		Transform up;
+
+		internal Transform() { }
+
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
+
+		public Vector3 position
+		{
+			get { return up == null ? localPosition : up.ToWorld(localPosition); }
+			set { localPosition = up == null ? value : up.ToLocal(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return up == null ? localRotation : up.rotation * localRotation; }
+			set { localRotation = up == null ? value : Quaternion.Inverse(up.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
+		public Vector3 lossyScale { get { return up == null ? localScale : Vector3.Scale(up.lossyScale, localScale); } }
+
+		public Transform parent { get { return up; } set { SetParent(value, true); } }
+		public Transform root { get { Transform t = this; while (t.up != null) t = t.up; return t; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+
+		// Child by name; a path "a/b" goes down level by level.
+		public Transform Find(string n)
+		{
+			Transform t = this;
+			foreach (string part in n.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform c in t.children) if (c.gameObject.name == part) { next = c; break; }
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+
+		public void SetParent(Transform p, bool worldPositionStays = true)
+		{
+			if ((object)p == up) return;
+			bool was = gameObject.activeInHierarchy;
+			Vector3 wp = position, ws = lossyScale;
+			Quaternion wr = rotation;
+			if (up != null) up.children.Remove(this);
+			up = p;
+			if (p != null) p.children.Add(this);
+			if (worldPositionStays)
+			{
+				position = wp;
+				rotation = wr;
+				localScale = p == null ? ws : Divide(ws, p.lossyScale);
+			}
+			EngineLoop.ActiveChanged(gameObject, was);
+		}
+
+		internal void Detach() { if (up != null) up.children.Remove(this); up = null; }
+
+		Vector3 ToWorld(Vector3 p)
+		{
+			Vector3 q = localPosition + localRotation * Vector3.Scale(localScale, p);
+			return up == null ? q : up.ToWorld(q);
+		}
+
+		Vector3 ToLocal(Vector3 w)
+		{
+			Vector3 q = up == null ? w : up.ToLocal(w);
+			return Divide(Quaternion.Inverse(localRotation) * (q - localPosition), localScale);
+		}
+
+		static Vector3 Divide(Vector3 a, Vector3 b)
+		{
+			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
+		}
+	}
+}
