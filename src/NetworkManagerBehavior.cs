@@ -32,6 +32,9 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
 
     //The local NAT utility
     public NATHelper myNATHelper;
+    // The alternate public-address source (a TCP service that answers the caller's address).
+    public string alternateIPSourceAddress = "203.0.113.10";
+    public int alternateIPSourcePort = 61112;
 
     //Post my playerNetworking once my player spawns in
     public static short myPlayerControllerID;
@@ -1564,8 +1567,8 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         gettingSecondaryIP = true;
         TechLogCanvasBehavior.SetDisplayString("First attempt to get public IP failed. Trying alternate source now...", 120);
         IPFetcher = new TcpClient();
-        string hostname = "203.0.113.10";
-        IPFetcher.BeginConnect(hostname, 61112, new AsyncCallback(ReadAlternateExternalIP), null);
+        string hostname = alternateIPSourceAddress;
+        IPFetcher.BeginConnect(hostname, alternateIPSourcePort, new AsyncCallback(ReadAlternateExternalIP), null);
         Debug.Log("Beginning external IP connection.");
     }
 

@@ -148,7 +148,8 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		internal Sprite() { }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(); }
+		// With no texture there is nothing to make a sprite of: null, as the customization loaders expect of their placeholders.
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return texture == null ? null : new Sprite(); }
 	}
 
 	public class Texture2D : Object { }

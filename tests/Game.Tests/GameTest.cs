@@ -1,0 +1,66 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a fresh engine world, fresh game statics and an empty save folder.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+	static readonly Dictionary<FieldInfo, object> initialStatics = new Dictionary<FieldInfo, object>();
+
+	// The game's statics as their initializers leave them, restored before each test (collections as fresh copies).
+	static GameTest()
+	{
+		foreach (Type type in typeof(NetworkManagerBehavior).Assembly.GetTypes())
+		{
+			if (type.IsGenericTypeDefinition) continue;
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) initialStatics[f] = f.GetValue(null);
+		}
+	}
+
+	protected GameTest()
+	{
+		EngineLoop.Reset();
+		foreach (KeyValuePair<FieldInfo, object> pair in initialStatics)
+		{
+			object value = pair.Value;
+			if (value is ICollection && !(value is Array)) value = Activator.CreateInstance(value.GetType(), value);
+			pair.Key.SetValue(null, value);
+		}
+		Directory.CreateDirectory(saveFolder);
+		Application.persistentDataPath = saveFolder;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		try { Directory.Delete(saveFolder, true); } catch (IOException) { }
+	}
+
+	/// <summary>Runs frames covering the given seconds of game time.</summary>
+	protected static void Run(float seconds, float deltaTime = 0.02f)
+	{
+		EngineLoop.RunFrames(Mathf.Max(1, Mathf.CeilToInt(seconds / deltaTime)), deltaTime);
+	}
+
+	/// <summary>Loads a scene as the start does: the scene builders make its objects.</summary>
+	protected static void LoadScene(string name)
+	{
+		SceneManager.sceneLoaded -= Scenes.Build;
+		SceneManager.sceneLoaded += Scenes.Build;
+		SceneManager.LoadScene(name);
+	}
+}
