@@ -99,8 +99,11 @@ public static class Scenes
 		return line;
 	}
 
+	// The network manager object each menu scene holds; the one kept from an earlier scene stands and a game end replaces it.
 	public static NetworkManagerBehavior NetworkManagerObject()
 	{
+		if (MasterRestarterBehavior.singleton == null) Kept();
+		if (UnityEngine.Networking.NetworkManager.singleton != null) return UnityEngine.Networking.NetworkManager.singleton.GetComponent<NetworkManagerBehavior>();
 		GameObject g = Obj("NetworkManager");
 		NetworkManagerBehavior manager = g.AddComponent<NetworkManagerBehavior>();
 		g.AddComponent<NetworkDiscovery>();
@@ -110,20 +113,25 @@ public static class Scenes
 		g.AddComponent<MidGameJoiningHandler>();
 		g.AddComponent<TeldavikSteamLobbyAttempt>();
 		manager.playerPrefab = PlayerPrefab();
-		Obj("SteamManager").AddComponent<SteamManager>();
+		return manager;
+	}
+
+	static void Kept()
+	{
+		GameObject steam = Obj("SteamManager");
+		steam.AddComponent<SteamManager>();
+		Object.DontDestroyOnLoad(steam);
 		Obj("MasterRestarter").AddComponent<MasterRestarterBehavior>();
 		GameObject techLog = Obj("TechLogCanvas");
 		Label("TechLogText", techLog);
 		techLog.AddComponent<TechLogCanvasBehavior>();
 		Object.DontDestroyOnLoad(techLog);
-		Object.DontDestroyOnLoad(g.transform.root.gameObject);
-		return manager;
 	}
 
 	// --- scenes ---
 	public static MainMenuManagerBehavior MainMenu()
 	{
-		if (UnityEngine.Networking.NetworkManager.singleton == null) NetworkManagerObject();
+		NetworkManagerObject();
 		GameObject m = Obj("MainMenuManager");
 		MainMenuManagerBehavior menu = m.AddComponent<MainMenuManagerBehavior>();
 		menu.curtainSound = Sound("CurtainSound", m);
@@ -165,6 +173,7 @@ public static class Scenes
 
 	public static PlayMenuManagerBehavior PlayMenu()
 	{
+		NetworkManagerObject();
 		GameObject m = Obj("PlayMenuManager");
 		PlayMenuManagerBehavior menu = m.AddComponent<PlayMenuManagerBehavior>();
 		menu.curtainSound = Sound("CurtainSound", m);
@@ -185,6 +194,7 @@ public static class Scenes
 
 	public static CustomizationMenuBehavior Customization()
 	{
+		NetworkManagerObject();
 		GameObject m = Obj("CustomizationMenu");
 		CustomizationMenuBehavior menu = m.AddComponent<CustomizationMenuBehavior>();
 		menu.curtainSound = Sound("CurtainSound", m);
@@ -199,6 +209,7 @@ public static class Scenes
 
 	public static CustomGameOptionsPanelBehavior OnlineMenu()
 	{
+		NetworkManagerObject();
 		Obj("Curtains").AddComponent<Animator>().gameObject.AddComponent<CurtainBehavior>();
 		Obj("OnlineMenuCanvas");
 		Obj("GameSessionOptions").AddComponent<GameSessionOptions>();

@@ -231,6 +231,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         // EnableAll runs on each OnEnable and OnDisable removes the same handlers, so they are not
         // added twice across an enable cycle. Calling EnableAll directly while enabled would add
         // them twice.
+        hasDisabled = false;
         OnAllPlayersLoadoutReady += ChangeToGameScene;
 
         //Subscribe to the matchmaking event
@@ -1121,8 +1122,8 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     //--Needs to be called by the server, or call its own event which would call a user command
     private IEnumerator FireOnGameEnd(string finalSceneName) {
         Debug.Log("Starting FireOnGameEnd.");
-        // hasDisabled starts true and is set true here, so the end runs only if something outside
-        // these files has cleared it. It is skipped while the application is quitting.
+        // hasDisabled is cleared when the manager is enabled and set true here, so each manager
+        // ends its game once. It is skipped while the application is quitting.
         if (!hasDisabled && !GlobalStats.applicationIsQuitting) {
             firedOnGameEndEvent = true;
 
