@@ -35,7 +35,7 @@ public static class Program
 			case "show": Show(); return true;
 			case "wait": EngineLoop.RunFrames((int)Math.Ceiling(float.Parse(w[1], CultureInfo.InvariantCulture) / FrameTime), FrameTime); return true;
 			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); EngineLoop.RunFrames(1, FrameTime); Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
-			case "type": Find(w[1]).GetComponent<InputField>().text = w.Length > 2 ? w[2] : ""; break;
+			case "type": Type(Find(w[1]).GetComponent<InputField>(), w.Length > 2 ? w[2] : ""); break;
 			case "press": Press(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
 			default: Console.WriteLine("? " + w[0]); return true;
 		}
@@ -50,12 +50,24 @@ public static class Program
 		return g;
 	}
 
+	// Typing the text and pressing Enter: the field ends its edit in the frame the key is down.
+	static void Type(InputField field, string text)
+	{
+		field.text = text;
+		Input.PressKey(KeyCode.Return);
+		EngineLoop.RunFrames(1, FrameTime);
+		field.onEndEdit.Invoke(text);
+		Input.ReleaseKey(KeyCode.Return);
+	}
+
 	// What a button, toggle, slider or dropdown of that object does: its isOn/value, or the script method it is wired to.
 	static void Press(GameObject g, string method, string arg)
 	{
 		string[] parts = method.Split(' ', 2);
 		method = parts[0];
 		if (parts.Length > 1) arg = parts[1];
+		Selectable control = g.GetComponent<Selectable>();
+		if (control != null && !control.interactable) throw new ArgumentException(g.name + " is locked");
 		if (method == "isOn") { g.GetComponent<Toggle>().isOn = bool.Parse(arg); return; }
 		if (method == "value" && g.GetComponent<Slider>() != null) { g.GetComponent<Slider>().value = float.Parse(arg, CultureInfo.InvariantCulture); return; }
 		if (method == "value") { g.GetComponent<Dropdown>().value = int.Parse(arg); return; }
@@ -79,6 +91,8 @@ public static class Program
 			string state = "";
 			Text t = g.GetComponent<Text>();
 			if (t != null && t.text != "") state += " \"" + t.text + "\"";
+			Selectable control = g.GetComponent<Selectable>();
+			if (control != null && !control.interactable) state += " locked";
 			Toggle toggle = g.GetComponent<Toggle>();
 			if (toggle != null) state += " isOn=" + toggle.isOn;
 			Slider slider = g.GetComponent<Slider>();

@@ -163,8 +163,9 @@ public static class Scenes
 		menu.helpPage7 = Obj("HelpPage7", help); menu.helpPage8 = Obj("HelpPage8", help);
 		Obj("GamepadControlWindow");
 		Obj("ControlsWindow");
-		GameObject jerry = Obj("JumpScare");
+		GameObject jerry = Obj("JumpScare", m);
 		jerry.AddComponent<AudioSource>();
+		jerry.SetActive(false);
 		menu.jumpScareJerry = jerry;
 		Label("DeepestDepthText").gameObject.AddComponent<DeepestDepthTextBehavior>();
 		Activate();

@@ -11,14 +11,7 @@ public class BreakBehavior : MonoBehaviour, IDamageable
 		health -= damageRef;
 		if (health <= 0)
 		{
-			if (NetworkManagerBehavior.myPlayerNetworking != null)
-			{
-				NetworkManagerBehavior.myPlayerNetworking.CallCmdRequestDestroyObject(gameObject);
-			}
-			else
-			{
-				Destroy(gameObject);
-			}
+			NetworkManagerBehavior.myPlayerNetworking.CallCmdRequestDestroyObject(gameObject);
 		}
 	}
 }

@@ -5,12 +5,4 @@ public class HealthImageBehavior : MonoBehaviour
 {
 	public SpriteRenderer myRenderer;
 	public Sprite[] mySprites;
-
-	void Awake()
-	{
-		if (myRenderer == null)
-		{
-			myRenderer = GetComponent<SpriteRenderer>();
-		}
-	}
 }

@@ -113,10 +113,11 @@ public partial class MainMenuManagerBehavior : MonoBehaviour {
 			Screen.SetResolution (OptionsData.screenWidth, OptionsData.screenHeight, Screen.fullScreen);
 		}
 
-		// This must run after extras is found. The code field is the first InputField under the
+		// This must run after extras is found (hidden by now, so inactive children are searched).
+		// The code field is the first InputField under the
 		// extras window, so adding another InputField above it in the hierarchy changes which
 		// field is read.
-		myInputField = extras.GetComponentInChildren<InputField> ();
+		myInputField = extras.GetComponentInChildren<InputField> (true);
 
 		curtains = GameObject.Find ("Curtains");
 

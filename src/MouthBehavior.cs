@@ -5,33 +5,12 @@ using UnityEngine;
 public class MouthBehavior : MonoBehaviour
 {
 	public bool afflicted;
-	public GameObject afflictedHeart;
+	public GameObject afflictedHeart; // the player's HUD heart and text, set in the prefab
 	public GameObject afflictedUI;
-	public int bloodLoss; // max health taken by blood sickness, given back by a cure
+	public int bloodLoss = 3; // max health taken by blood sickness, given back by a cure
 	public HealthController myHealthController;
 	public MoveCharacter myMoveCharacter;
 	public float afflictionInterval = 10f;
-	public int bloodLossAmount = 3;
-
-	void Start()
-	{
-		if (myHealthController == null)
-		{
-			myHealthController = GetComponentInParent<HealthController>();
-		}
-		if (myMoveCharacter == null)
-		{
-			myMoveCharacter = GetComponentInParent<MoveCharacter>();
-		}
-		if (afflictedUI == null)
-		{
-			afflictedUI = GameObject.Find("AfflictedText");
-		}
-		if (afflictedHeart == null)
-		{
-			afflictedHeart = GameObject.Find("AfflictedHeart");
-		}
-	}
 
 	void Hurt(int amount)
 	{
@@ -74,9 +53,7 @@ public class MouthBehavior : MonoBehaviour
 
 	public void BloodSick()
 	{
-		myHealthController.maxHealth -= bloodLossAmount;
-		bloodLoss += bloodLossAmount;
-		Hurt(bloodLossAmount);
+		myHealthController.maxHealth -= bloodLoss;
 	}
 
 	public void OilSick()

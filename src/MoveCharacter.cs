@@ -3,7 +3,6 @@ using UnityEngine;
 // The player's movement speed; afflictions lower speedMultiplier.
 public class MoveCharacter : MonoBehaviour
 {
-	public float speed = 5f;
 	public float speedMultiplier = 1f;
 
 	public void RemoveAllNegativeSpeedEffects()

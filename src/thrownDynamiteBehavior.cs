@@ -19,28 +19,36 @@ public class thrownDynamiteBehavior : MonoBehaviour
 	// aim is a world point; the dynamite starts where it was thrown, so every machine computes the same push.
 	public void AddForce(Vector2 aim)
 	{
-		Rigidbody2D rb = GetComponent<Rigidbody2D>();
-		if (rb != null)
-		{
-			rb.velocity = ((Vector3)aim - transform.position).normalized * throwSpeed;
-		}
+		GetComponent<Rigidbody2D>().velocity = ((Vector3)aim - transform.position).normalized * throwSpeed;
 	}
 
+	// Only the thrower's copy deals the blast, to players through the network command; every copy goes.
 	void Explode()
 	{
-		bool safe = GameControllerBehavior.gameSessionOptions != null && GameControllerBehavior.gameSessionOptions.safeDynamite;
-		List<IDamageable> hit = new List<IDamageable>();
-		foreach (Collider2D coll in Physics2D.OverlapCircleAll(transform.position, blastRadius))
+		if (isMyPlayer)
 		{
-			if (safe && (coll.gameObject.tag == "Player" || coll.gameObject.tag == "NPCPlayer"))
+			bool safe = GameControllerBehavior.gameSessionOptions != null && GameControllerBehavior.gameSessionOptions.safeDynamite;
+			List<IDamageable> hit = new List<IDamageable>();
+			foreach (Collider2D coll in Physics2D.OverlapCircleAll(transform.position, blastRadius))
 			{
-				continue;
-			}
-			IDamageable damageable = coll.GetComponent<IDamageable>();
-			if (damageable != null && !hit.Contains(damageable))
-			{
+				if (safe && (coll.gameObject.tag == "Player" || coll.gameObject.tag == "NPCPlayer"))
+				{
+					continue;
+				}
+				IDamageable damageable = coll.GetComponent<IDamageable>();
+				if (damageable == null || hit.Contains(damageable))
+				{
+					continue;
+				}
 				hit.Add(damageable);
-				damageable.ApplyDamage(damage, isMyPlayer, transform.position, gameObject, false);
+				if (coll.gameObject.tag == "Player")
+				{
+					NetworkManagerBehavior.myPlayerNetworking.CallCmdRequestApplyDamagePlayer(coll.gameObject, damage, true, false);
+				}
+				else
+				{
+					damageable.ApplyDamage(damage, true, transform.position, gameObject, false);
+				}
 			}
 		}
 		Destroy(gameObject);

@@ -90,6 +90,8 @@ namespace NATTraversal {
 			OnMultiClientDisconnect(conn);
 			OnClientDisconnect(conn);
 		}
+		// A failed attempt is one path failing, not a disconnect: the client waits on (the game times it out).
+		internal override void ConnectFailed(NetworkConnection conn) { OnMultiClientDisconnect(conn); }
 
 		public virtual void OnDoneConnectingToFacilitator(ulong guid) { }
 		public virtual void OnHolePunchedClient(int natListenPort, int natConnectPort, bool success) { }

@@ -39,7 +39,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				string p = dataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
+				string p = dataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Game");
 				Directory.CreateDirectory(p);
 				return p;
 			}

@@ -147,7 +147,8 @@ namespace UnityEngine
 				foreach (Collider2D b in all)
 				{
 					Rigidbody2D rb = b.attachedRigidbody;
-					if (rb == null || rb == ra || b.gameObject == a.gameObject || !a.Overlaps(b)) continue;
+					// A pair needs a body on at least one side, and not the same body on both.
+					if ((rb == null && ra == null) || rb == ra || b.gameObject == a.gameObject || !a.Overlaps(b)) continue;
 					int ia = a.GetInstanceID(), ib = b.GetInstanceID();
 					long key = ia < ib ? ((long)ia << 32) | (uint)ib : ((long)ib << 32) | (uint)ia;
 					if (!now.ContainsKey(key)) now[key] = new[] { a, b };

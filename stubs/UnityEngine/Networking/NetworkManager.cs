@@ -65,7 +65,7 @@ namespace UnityEngine.Networking {
 			if (server == null) {
 				Debug.LogWarning("Failed to connect to " + networkAddress + ":" + networkPort);
 				c.connection = new NetworkConnection { address = networkAddress };
-				OnClientDisconnect(c.connection);
+				ConnectFailed(c.connection);
 				return c;
 			}
 			NetworkConnection conn = NetworkServerSimple.Connect(c, server, false);
@@ -117,6 +117,7 @@ namespace UnityEngine.Networking {
 
 		internal virtual void ClientConnected(NetworkConnection conn) { OnClientConnect(conn); }
 		internal virtual void ClientDisconnected(NetworkConnection conn) { OnClientDisconnect(conn); }
+		internal virtual void ConnectFailed(NetworkConnection conn) { OnClientDisconnect(conn); }
 
 		public virtual void OnStartServer() { }
 		public virtual void OnStartClient(NetworkClient client) { }
