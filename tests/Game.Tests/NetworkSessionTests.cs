@@ -409,6 +409,11 @@ public class NetworkSessionTests : GameTest
 		GameObject bot = Manager.MakeCaveEnemy(prefab, new Vector3(40, 0, 0));
 		GameObject deadForGood = Manager.MakeCaveEnemy(prefab, new Vector3(41, 0, 0));
 		deadForGood.GetComponent<NPC_Module_Health>().dead = deadForGood.GetComponent<NPC_Module_Health>().livesOnce = true;
+		GameObject skeletonOf = Manager.MakeCaveEnemy(prefab, new Vector3(42, 0, 0)), skeleton = new GameObject("Skeleton");
+		skeletonOf.GetComponent<NPC_Module_Health>().dead = true;
+		skeletonOf.GetComponent<NPC_Module_Health>().skeletonInstance = skeleton;
+		GameObject aboard = Manager.MakeCaveEnemy(prefab, new Vector3(1, 0, 0));
+		aboard.AddComponent<HandleCaves>();
 		Manager.StartCheckForLeaveCave();
 		Run(2f);
 		Assert.Equal(0, left);
@@ -419,6 +424,9 @@ public class NetworkSessionTests : GameTest
 		Assert.Equal(1, left);
 		Assert.Equal(hatch.transform.position, bot.transform.position);
 		Assert.Equal(new Vector3(41, 0, 0), deadForGood.transform.position);
+		Assert.Equal(hatch.transform.position, skeleton.transform.position);
+		Assert.Equal(new Vector3(42, 0, 0), skeletonOf.transform.position);
+		Assert.Equal(new Vector3(1, 0, 0), aboard.transform.position);
 		Assert.True(bot.GetComponent<NetworkIdentity>().isServer);
 	}
 

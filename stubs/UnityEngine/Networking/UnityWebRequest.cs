@@ -12,7 +12,7 @@ namespace UnityEngine.Networking {
 	}
 
 	public class UnityWebRequest {
-		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		public string url { get; private set; }
 		public DownloadHandler downloadHandler { get; private set; }
 		public bool isNetworkError { get; private set; }
