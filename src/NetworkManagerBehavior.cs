@@ -228,10 +228,12 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     }
 
     public void EnableAll() {
+        // An enabled manager can end its game once (FireOnGameEnd sets hasDisabled again).
+        hasDisabled = false;
+
         // EnableAll runs on each OnEnable and OnDisable removes the same handlers, so they are not
         // added twice across an enable cycle. Calling EnableAll directly while enabled would add
         // them twice.
-        hasDisabled = false;
         OnAllPlayersLoadoutReady += ChangeToGameScene;
 
         //Subscribe to the matchmaking event
@@ -499,13 +501,10 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         }
     }
 
-    /// <summary>
-    /// Joins the host whose GUID and addresses the Steam lobby left in the host fields: by its
-    /// match when matchmaking is stable (OnMatchList), else without relay.
-    /// </summary>
-    /// <param name="waitForMidGameReady">True defers a mid-game join until the host is ready; the deferral then calls with false.</param>
+    // Joins the host the Steam lobby left in the host fields: by its match (OnMatchList) when
+    // matchmaking is on, else without relay. True first waits for a mid-game join's ready.
     public void StartClientFromSteamLobby(bool waitForMidGameReady) {
-        if (waitForMidGameReady && MidGameJoiningHandler.singleton != null && MidGameJoiningHandler.singleton.joiningMidgame && !MidGameJoiningHandler.readyToJoin) {
+        if (waitForMidGameReady && MidGameJoiningHandler.singleton.joiningMidgame && !MidGameJoiningHandler.readyToJoin) {
             StartCoroutine(DeferStartingClientForMidGameJoining(true));
             return;
         }

@@ -36,7 +36,6 @@ namespace UnityEngine
 			EngineLoop.ActiveChanged(this, was);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)

@@ -15,9 +15,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		// Host feed: a press shows as GetKeyDown in the next frame and stays held until released.
 		public static void PressKey(KeyCode key) { toPress.Add(key); }

@@ -74,7 +74,7 @@ namespace UnityEngine
 		public Vector2 velocity;
 		public float angularVelocity;
 		public bool isKinematic;
-		public float gravityScale = 1f, mass = 1f;
+		public float mass = 1f;
 		public void AddForce(Vector2 force) { velocity += force / mass * Time.fixedDeltaTime; }
 		// Inertia is taken as the mass.
 		public void AddTorque(float torque) { angularVelocity += torque / mass * Time.fixedDeltaTime * Mathf.Rad2Deg; }
@@ -109,7 +109,6 @@ namespace UnityEngine
 		}
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = AllLayers) { return Overlap(point, new Vector2(radius, radius), true, layerMask); }
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = AllLayers) { Collider2D[] a = OverlapCircleAll(point, radius, layerMask); return a.Length > 0 ? a[0] : null; }
 		public static Collider2D[] OverlapAreaAll(Vector2 a, Vector2 b, int layerMask = AllLayers)
 		{
 			return Overlap((a + b) * 0.5f, new Vector2(Math.Abs(a.x - b.x), Math.Abs(a.y - b.y)) * 0.5f, false, layerMask);

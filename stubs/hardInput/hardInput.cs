@@ -5,9 +5,7 @@ using UnityEngine;
 public static class hardInput
 {
 	static readonly Dictionary<string, KeyCode> keys = new Dictionary<string, KeyCode> {
-		{ "Interact", KeyCode.E }, { "Attack", KeyCode.Mouse0 }, { "Aim", KeyCode.Mouse1 },
-		{ "Left", KeyCode.A }, { "Right", KeyCode.D }, { "Up", KeyCode.W }, { "Down", KeyCode.S },
-		{ "Jump", KeyCode.Space }, { "Chat", KeyCode.Return }, { "CommandWheel", KeyCode.Q }
+		{ "Interact", KeyCode.E }, { "Attack", KeyCode.Mouse0 }
 	};
 
 	public static bool GetKey(string keyName) { return keys.TryGetValue(keyName, out KeyCode k) && Input.GetKey(k); }

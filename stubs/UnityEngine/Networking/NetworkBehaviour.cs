@@ -11,9 +11,7 @@ namespace UnityEngine.Networking {
 		public bool isServer { get { var i = Identity; return i != null && i.isServer; } }
 		public bool isClient { get { var i = Identity; return i != null && i.isClient; } }
 		public bool isLocalPlayer { get { var i = Identity; return i != null && i.isLocalPlayer; } }
-		public bool hasAuthority { get { var i = Identity; return i != null && i.hasAuthority; } }
 		public NetworkInstanceId netId { get { var i = Identity; return i != null ? i.netId : default(NetworkInstanceId); } }
-		public NetworkConnection connectionToClient { get { var i = Identity; return i != null ? i.connectionToClient : null; } }
 
 		protected uint syncVarDirtyBits { get; private set; }
 
@@ -27,7 +25,6 @@ namespace UnityEngine.Networking {
 		public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
 		public virtual void OnStartServer() { }
 		public virtual void OnStartClient() { }
-		public virtual void OnStartLocalPlayer() { }
 
 		protected static void RegisterRpcDelegate(Type invokeClass, int hash, CmdDelegate func) { invokers[hash] = new KeyValuePair<Type, CmdDelegate>(invokeClass, func); }
 		protected static void RegisterCommandDelegate(Type invokeClass, int hash, CmdDelegate func) { invokers[hash] = new KeyValuePair<Type, CmdDelegate>(invokeClass, func); }

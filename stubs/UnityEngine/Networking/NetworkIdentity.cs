@@ -14,7 +14,7 @@ namespace UnityEngine.Networking {
 
 	public class NetworkIdentity : MonoBehaviour {
 		NetworkInstanceId m_NetId;
-		bool onServer, startedServer, startedClient, startedLocal;
+		bool onServer, startedServer, startedClient;
 		// Scene objects are reset when the server stops; objects given to NetworkServer.Spawn are destroyed.
 		internal bool sceneObject = true;
 
@@ -22,7 +22,6 @@ namespace UnityEngine.Networking {
 		public bool isServer { get { return onServer && NetworkServer.active; } }
 		public bool isClient { get { return m_NetId.Value != 0 && NetworkClient.active; } }
 		public bool isLocalPlayer { get; internal set; }
-		public bool hasAuthority { get { return isServer || isLocalPlayer; } }
 		public NetworkConnection connectionToClient { get; internal set; }
 
 		// A clone made by Instantiate carries its original's state: drop it.
@@ -37,12 +36,11 @@ namespace UnityEngine.Networking {
 			NetworkBehaviour[] bs = GetComponents<NetworkBehaviour>();
 			if (isServer && !startedServer) { startedServer = true; foreach (var b in bs) b.OnStartServer(); }
 			if (NetworkClient.active && !startedClient) { startedClient = true; foreach (var b in bs) b.OnStartClient(); }
-			if (isLocalPlayer && !startedLocal) { startedLocal = true; foreach (var b in bs) b.OnStartLocalPlayer(); }
 		}
 
 		internal void Clear() {
 			m_NetId = default(NetworkInstanceId);
-			onServer = startedServer = startedClient = startedLocal = isLocalPlayer = false;
+			onServer = startedServer = startedClient = isLocalPlayer = false;
 			connectionToClient = null;
 			sceneObject = true;
 		}

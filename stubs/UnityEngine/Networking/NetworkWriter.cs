@@ -47,9 +47,7 @@ namespace UnityEngine.Networking {
 		public ushort ReadUInt16() { return (ushort)(ReadByte() | ReadByte() << 8); }
 		public short ReadInt16() { return (short)ReadUInt16(); }
 		public uint ReadUInt32() { uint v = 0; for (int i = 0; i < 32; i += 8) v |= (uint)ReadByte() << i; return v; }
-		public int ReadInt32() { return (int)ReadUInt32(); }
 		public float ReadSingle() { return BitConverter.UInt32BitsToSingle(ReadUInt32()); }
-		public double ReadDouble() { ulong lo = ReadUInt32(); ulong hi = ReadUInt32(); return BitConverter.UInt64BitsToDouble(lo | hi << 32); }
 		public string ReadString() {
 			uint n = ReadPackedUInt32();
 			if (n == 0) return null;
@@ -59,11 +57,7 @@ namespace UnityEngine.Networking {
 			pos += len;
 			return s;
 		}
-		public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
-		public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
-		public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
 		public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
-		public GameObject ReadGameObject() { return ClientScene.FindLocalObject(ReadNetworkId()); }
 		public uint ReadPackedUInt32() {
 			uint v = 0;
 			for (int shift = 0; ; shift += 7) {

@@ -73,6 +73,5 @@ namespace UnityEngine.UI
 			set { int v = Math.Max(0, Math.Min(value, options.Count - 1)); if (v == m_Value) return; m_Value = v; onValueChanged.Invoke(v); }
 		}
 		public void AddOptions(List<string> names) { foreach (string n in names) options.Add(new OptionData(n)); }
-		public void ClearOptions() { options.Clear(); m_Value = 0; }
 	}
 }
