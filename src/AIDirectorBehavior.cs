@@ -21,13 +21,11 @@ public class AIDirectorBehavior : MonoBehaviour {
 	public GameObject bossCavePrefab;
 	public GameObject crabShackPrefab;
 
-	private int lastCaveLevel = -1;
-
 	void Awake () {
 		GameControllerBehavior.AIDM = this;
 	}
 
-	// Server only (CaveSpawnPointBehavior checks): spawns the type's cave for everyone and records its level.
+	// Server only (CaveSpawnPointBehavior checks): spawns the type's cave for everyone.
 	public void SpawnCave(Vector3 position, float zRotation, CaveBehavior.CaveType type) {
 		GameObject prefab = cavePrefab;
 		if (type == CaveBehavior.CaveType.BOSS) {
@@ -37,11 +35,10 @@ public class AIDirectorBehavior : MonoBehaviour {
 		}
 		GameObject cave = Instantiate(prefab, position, Quaternion.Euler(0, 0, zRotation));
 		NetworkServer.Spawn(cave);
-		lastCaveLevel = GameControllerBehavior.exteriorLevelGenerator.arrayPosition;
 	}
 
-	// One cave a level: the level just given one needs no other.
+	// One cave a level: the current level, just given one, needs no other.
 	public void ResetNeedForCaveSpawn() {
-		caveLevels.Remove(lastCaveLevel);
+		caveLevels.Remove(GameControllerBehavior.exteriorLevelGenerator.arrayPosition);
 	}
 }
