@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using System.Runtime.CompilerServices;
 using System.IO;
 using System.Reflection;
@@ -54,6 +56,14 @@ public abstract class GameTest : IDisposable
 	protected static void Run(float seconds, float deltaTime = 0.02f)
 	{
 		EngineLoop.RunFrames(Mathf.Max(1, Mathf.CeilToInt(seconds / deltaTime)), deltaTime);
+	}
+
+	/// <summary>Real I/O (web requests, the address sources) ends in its own time: frames run until the condition holds, within the limit.</summary>
+	protected static void RunUntil(Func<bool> done, double limitSeconds)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done() && watch.Elapsed.TotalSeconds < limitSeconds) { Run(0.02f); Thread.Sleep(5); }
+		Assert.True(done(), "timed out");
 	}
 
 	/// <summary>Loads a scene as the start does: the scene builders make its objects.</summary>

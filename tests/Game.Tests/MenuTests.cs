@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -30,14 +28,6 @@ public class MenuTests : GameTest
 	static string Scene { get { return SceneManager.GetActiveScene().name; } }
 	static string TextOf(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 	static bool CurtainsOpen { get { return GameObject.Find("Curtains").GetComponent<Animator>().GetBool("open"); } }
-
-	// Real I/O (web requests, the address sources; a web request gives up after 30 s) ends in its own time: frames run until it has.
-	static void RunUntil(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.Elapsed.TotalSeconds < 45) { Run(0.02f); Thread.Sleep(5); }
-		Assert.True(done());
-	}
 
 	static MainMenuManagerBehavior MainMenu()
 	{
@@ -134,7 +124,7 @@ public class MenuTests : GameTest
 		menu.LeaderBoardOpen();
 		Assert.True(window.activeSelf);
 		Assert.Equal("Loading...", TextOf("Entries"));
-		RunUntil(() => TextOf("Entries") != "Loading...");
+		RunUntil(() => TextOf("Entries") != "Loading...", 45);
 		Assert.Equal(shown, TextOf("Entries"));
 		menu.LeaderBoardClose();
 		Assert.False(window.activeSelf);
@@ -338,7 +328,7 @@ public class MenuTests : GameTest
 	public void OnlineHostAsksForThePasswordAndBindsTheBestAdapter()
 	{
 		PlayMenuManagerBehavior menu = PlayMenu();
-		RunUntil(() => Manager.onlineReady);
+		RunUntil(() => Manager.onlineReady, 45);
 		UseAdapters(new NetworkManagerBehavior.IPNamePair("10.8.0.2", null, "tun0", NetworkInterfaceType.Tunnel),
 			new NetworkManagerBehavior.IPNamePair("10.9.0.2", null, "Hamachi", NetworkInterfaceType.Ethernet),
 			new NetworkManagerBehavior.IPNamePair("192.168.56.1", null, "VirtualBox Host-Only", NetworkInterfaceType.Ethernet),
@@ -371,7 +361,7 @@ public class MenuTests : GameTest
 	public void OnlineRequirementsAreReportedInOrderThenJoinLoadsTheLobby()
 	{
 		PlayMenuManagerBehavior menu = PlayMenu();
-		RunUntil(() => Manager.onlineReady);
+		RunUntil(() => Manager.onlineReady, 45);
 		string ip = NetworkManagerBehavior.publicIP;
 		var cases = new (bool internet, bool steam, bool matchmaker, bool facilitatorFailed, ulong guid, bool first, bool second, string shown)[] {
 			(false, true, true, false, 1, false, false, "An unkown error has occurred preventing online play. Please contact the devs for help."),
@@ -418,7 +408,7 @@ public class MenuTests : GameTest
 		SteamManager.Initialized = false;
 		Run(0.02f);
 		SteamManager.Initialized = true;
-		RunUntil(() => Manager.onlineReady);
+		RunUntil(() => Manager.onlineReady, 45);
 		const string offline = "Steam is offline. Make sure you're set to 'Online' in Steam.";
 		menu.JoinONLINE();
 		Assert.Equal(offline, TextOf("TechLogText"));

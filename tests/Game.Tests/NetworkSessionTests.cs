@@ -24,18 +24,10 @@ public class NetworkSessionTests : GameTest
 	static string TechLog { get { return GameObject.Find("TechLogText").GetComponent<Text>().text; } }
 	static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-	// The address sources answer on other threads, in real time: frames run until the condition holds.
-	static void RunUntil(Func<bool> done)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.Elapsed.TotalSeconds < 20) { Run(0.02f); Thread.Sleep(5); }
-		Assert.True(done(), "timed out");
-	}
-
 	// The start's fetch of the public address over, so nothing overwrites the tech log behind a test.
 	static void SettleAddresses()
 	{
-		RunUntil(() => NetworkManagerBehavior.firstIPCheckerFailed || !NetworkManagerBehavior.gettingPrimaryIPv4);
+		RunUntil(() => NetworkManagerBehavior.firstIPCheckerFailed || !NetworkManagerBehavior.gettingPrimaryIPv4, 20);
 		Stopwatch watch = Stopwatch.StartNew();
 		while (NetworkManagerBehavior.gettingSecondaryIP && watch.Elapsed.TotalSeconds < 20) Thread.Sleep(5);
 		Run(0.1f);
