@@ -34,7 +34,9 @@ public static class Program
 			case "quit": return false;
 			case "show": Show(); return true;
 			case "wait": EngineLoop.RunFrames((int)Math.Ceiling(float.Parse(w[1], CultureInfo.InvariantCulture) / FrameTime), FrameTime); return true;
-			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); EngineLoop.RunFrames(1, FrameTime); Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+			case "key":
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+				Input.PressKey(key); EngineLoop.RunFrames(1, FrameTime); Input.ReleaseKey(key); break;
 			case "type": Type(Find(w[1]).GetComponent<InputField>(), w.Length > 2 ? w[2] : ""); break;
 			case "press": Press(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
 			default: Console.WriteLine("? " + w[0]); return true;

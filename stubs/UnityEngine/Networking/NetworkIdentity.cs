@@ -22,7 +22,6 @@ namespace UnityEngine.Networking {
 		public bool isServer { get { return onServer && NetworkServer.active; } }
 		public bool isClient { get { return m_NetId.Value != 0 && NetworkClient.active; } }
 		public bool isLocalPlayer { get; internal set; }
-		public NetworkConnection connectionToClient { get; internal set; }
 
 		// A clone made by Instantiate carries its original's state: drop it.
 		void Awake() { if (m_NetId.Value != 0 && NetworkServer.Find(m_NetId) != this) Clear(); }
@@ -41,7 +40,6 @@ namespace UnityEngine.Networking {
 		internal void Clear() {
 			m_NetId = default(NetworkInstanceId);
 			onServer = startedServer = startedClient = isLocalPlayer = false;
-			connectionToClient = null;
 			sceneObject = true;
 		}
 	}

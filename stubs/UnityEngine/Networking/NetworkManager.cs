@@ -20,7 +20,6 @@ namespace UnityEngine.Networking {
 		public string offlineScene = "";
 		public NetworkMatch matchMaker;
 		public NetworkClient client;
-		public bool isNetworkActive;
 		public ConnectionConfig connectionConfig { get; } = new ConnectionConfig();
 
 		// One manager: a second one kept across scenes removes itself.
@@ -40,7 +39,6 @@ namespace UnityEngine.Networking {
 		// Listens on networkPort (on serverBindAddress when serverBindToIP) in the process's table.
 		public bool StartServer() {
 			if (!NetworkServer.Listen(serverBindToIP ? serverBindAddress : null, networkPort, this)) return false;
-			isNetworkActive = true;
 			OnStartServer();
 			NetworkServer.SpawnObjects();
 			return true;
@@ -59,7 +57,6 @@ namespace UnityEngine.Networking {
 		// Connects only to a server listening on (networkAddress, networkPort) in the process; else OnClientDisconnect.
 		public NetworkClient StartClient() {
 			NetworkClient c = client = new NetworkClient(this);
-			isNetworkActive = true;
 			OnStartClient(c);
 			NetworkServerSimple server = NetworkServerSimple.Find(networkAddress, networkPort);
 			if (server == null) {
@@ -80,7 +77,6 @@ namespace UnityEngine.Networking {
 			if (!NetworkServer.active) return;
 			NetworkMatch.matches.RemoveAll(m => m.host == this);
 			NetworkServer.Shutdown();
-			isNetworkActive = false;
 		}
 
 		// A deliberate stop: OnClientDisconnect does not run.
@@ -88,7 +84,6 @@ namespace UnityEngine.Networking {
 			if (client != null) { client.Disconnect(); client.Shutdown(); client = null; }
 			ClientScene.readyConnection = null;
 			if (NetworkServer.active) return;
-			isNetworkActive = false;
 			NetworkServer.ClearObjects();
 		}
 

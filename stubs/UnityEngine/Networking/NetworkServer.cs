@@ -52,7 +52,6 @@ namespace UnityEngine.Networking {
 		public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId) {
 			NetworkIdentity ni = IdentityOf(player);
 			ni.isLocalPlayer = conn.local;
-			ni.connectionToClient = conn;
 			conn.players.Add(player);
 			Spawn(player);
 			return true;
