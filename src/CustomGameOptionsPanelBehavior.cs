@@ -66,7 +66,7 @@ public partial class CustomGameOptionsPanelBehavior : MonoBehaviour {
 	/// </summary>
 	public void Toggled(bool state)
 	{
-		bool setInteractables = !GameSessionOptions.customGameStatic;
+		bool setInteractables = !CheatCheckerBehavior.cheatedOrCustomGame;
 
 		foreach(GameObject element in interactableElements)
 		{
@@ -88,12 +88,12 @@ public partial class CustomGameOptionsPanelBehavior : MonoBehaviour {
 		if(GameControllerBehavior.gameSessionOptions != null)
 		{
 			GameControllerBehavior.gameSessionOptions.NetworkcustomGame = setInteractables;
-			GameSessionOptions.customGameStatic = setInteractables;
+			CheatCheckerBehavior.cheatedOrCustomGame = setInteractables;
 
 			//in Steam lobby, change public/private game status to reflect that.
 			if(SteamManager.Initialized)
 			{
-				TeldavikSteamLobbyAttempt.singleton.ChangeLobbyCustomGameStatus(GameSessionOptions.customGameStatic);
+				TeldavikSteamLobbyAttempt.singleton.ChangeLobbyCustomGameStatus(CheatCheckerBehavior.cheatedOrCustomGame);
 			}
 		}
 	}

@@ -652,13 +652,6 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
     /// </summary>
     public void CureAllAfflictions(bool healToMax)
     {
-        //increase health to max if requested
-        if (healToMax)
-        {
-            // Health is set straight to the boosted maximum, not added to.
-            mouthScript.myHealthController.playerHealth = mouthScript.myHealthController.maxHealth + GlobalStats.healthBooster;
-        }
-
         //send affliction curing events
         if (hypothermia)
         {
@@ -737,6 +730,13 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
             timeSick = false;
             timeSickOverlay.enabled = false;
             mouthScript.CancelInvoke("TimeSick");
+        }
+
+        //increase health to max if requested, once the cures above have set max health
+        if (healToMax)
+        {
+            // Health is set straight to the boosted maximum, not added to.
+            mouthScript.myHealthController.playerHealth = mouthScript.myHealthController.maxHealth + GlobalStats.healthBooster;
         }
 
         //remove all negative speed effects

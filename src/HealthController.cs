@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 
 // A player's health. Positive damage hurts, negative heals up to the boosted max.
 public class HealthController : MonoBehaviour, IDamageable
@@ -6,6 +7,7 @@ public class HealthController : MonoBehaviour, IDamageable
 	public int maxHealth = 10;
 	public int playerHealth;
 	public bool cursed; // a cursed player cannot be healed
+	float canHitTime; // a hit shuts the can-hit gate for about one swing
 
 	public int playerHealthActual
 	{
@@ -23,10 +25,20 @@ public class HealthController : MonoBehaviour, IDamageable
 		{
 			return;
 		}
+		if (!overrideCanHitRef && Time.time < canHitTime)
+		{
+			return;
+		}
+		canHitTime = Time.time + 0.3f;
 		playerHealth = Mathf.Max(playerHealth - damageRef, 0);
 		if (damageRef < 0)
 		{
 			playerHealth = Mathf.Min(playerHealth, maxHealth + GlobalStats.healthBooster);
+		}
+		// The server counts each crew member's death once, for the game-over check.
+		if (playerHealth == 0 && NetworkServer.active)
+		{
+			NetworkManagerBehavior.numPlayersDead++;
 		}
 	}
 }

@@ -487,7 +487,7 @@ public class MenuTests : GameTest
 
 		GameSessionOptions options = GameControllerBehavior.gameSessionOptions;
 		panel.toggle.isOn = true;
-		Assert.True(options.customGame && GameSessionOptions.customGameStatic && TeldavikSteamLobbyAttempt.singleton.customGame && fuel.interactable);
+		Assert.True(options.customGame && CheatCheckerBehavior.cheatedOrCustomGame && TeldavikSteamLobbyAttempt.singleton.customGame && fuel.interactable);
 		panel.midgameToggle.isOn = true;
 		panel.botPlayerToggle.isOn = true;
 		panel.safeDynamiteToggle.isOn = true;

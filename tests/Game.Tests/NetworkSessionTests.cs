@@ -437,9 +437,9 @@ public class NetworkSessionTests : GameTest
 		SubStats sub = Networked("Sub", typeof(SubStats)).GetComponent<SubStats>();
 		sub.subHealth = hull;
 		sub.explodeCountdownTimer = countdown;
-		Networked("Bot", typeof(CrewMember));
-		Networked("Bot", typeof(CrewMember));
-		NetworkManagerBehavior.numPlayersDead = dead;
+		GameObject[] crew = { Networked("Bot", typeof(CrewMember), typeof(HealthController)), Networked("Bot", typeof(CrewMember), typeof(HealthController)) };
+		for (int i = 0; i < dead; i++)
+			for (int hit = 0; hit < 2; hit++) crew[i].GetComponent<HealthController>().ApplyDamage(10, false, Vector3.zero, null, true); // a death counts once
 		Run(1f);
 		Assert.Equal(over ? 1 : 0, fired);
 		NetworkManagerBehavior.myPlayerNetworking.CallCmdSendGameOver();
@@ -450,11 +450,14 @@ public class NetworkSessionTests : GameTest
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void GameEndRunsOnceInOrderAndRestartsIntoTheNamedScene(bool cheated)
+	public void GameEndRunsOnceInOrderAndRestartsIntoTheNamedScene(bool custom)
 	{
-		LoadScene("MainMenu");
+		LoadScene("OnlineMenu");
 		SettleAddresses();
 		NetworkManagerBehavior manager = Manager;
+		manager.StartLANHost();
+		Run(0.1f);
+		GameObject.Find("CustomGameToggle").GetComponent<Toggle>().isOn = custom; // the lobby's custom-game toggle
 		GameObject player = NetworkManagerBehavior.myLocalPlayer;
 		GameControllerBehavior.submarine = new GameObject("Sub");
 		NavigationConsoleBehavior nav = new GameObject("Nav").AddComponent<NavigationConsoleBehavior>();
@@ -465,13 +468,12 @@ public class NetworkSessionTests : GameTest
 		NetworkManagerBehavior.OnGameEndLate += () => order.Add("late");
 		GlobalStats.globalDepth = 12;
 		GlobalStats.damageBooster = 3;
-		CheatCheckerBehavior.cheatedOrCustomGame = cheated;
 		manager.CallFireOnGameEnd("CustomizationScene");
 		manager.CallFireOnGameEnd("MainMenu");
 		Assert.Null(nav.playerUsing);
 		Run(0.5f);
 		Assert.Equal(new[] { "early", "end", "late" }, order);
-		Assert.Equal(cheated ? 0 : 12, PlayerPrefs.GetInt("globalDepth", 0));
+		Assert.Equal(custom ? 0 : 12, PlayerPrefs.GetInt("globalDepth", 0));
 		Assert.Equal(0, GlobalStats.damageBooster);
 		Assert.False(CheatCheckerBehavior.cheatedOrCustomGame);
 		Assert.Null(manager.externalIP);

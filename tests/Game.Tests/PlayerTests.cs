@@ -116,7 +116,7 @@ public class PlayerTests : GameTest
 		return p;
 	}
 
-	// The weapon's reach: corners 0.5 to 1.5 ahead of the hand; one hit a swing.
+	// The weapon's reach: corners 0.5 to 1.5 ahead of the hand.
 	static T Weapon<T>(GameObject hand) where T : WeaponParent
 	{
 		T w = Scenes.Obj(typeof(T).Name, hand).AddComponent<T>();
@@ -124,7 +124,6 @@ public class PlayerTests : GameTest
 		w.upperLeft.transform.localPosition = new Vector3(0.5f, 0.5f);
 		w.lowerRight = Scenes.Obj("LowerRight", w.gameObject);
 		w.lowerRight.transform.localPosition = new Vector3(1.5f, -0.5f);
-		w.swingTime = 0.01f;
 		return w;
 	}
 
@@ -136,13 +135,13 @@ public class PlayerTests : GameTest
 		p.damageSound = p.gameObject.AddComponent<AudioSource>();
 	}
 
-	// The attack button (Mouse0) held for a while, then let go.
+	// The attack button (Mouse0) held for a while, then let go, and the 0.3 s swing.
 	static void Swing(float hold = 0.02f)
 	{
 		Input.PressKey(KeyCode.Mouse0);
 		Run(hold);
 		Input.ReleaseKey(KeyCode.Mouse0);
-		Run(0.02f);
+		Run(0.32f);
 	}
 
 	// Runs frames each from the same seed, so whichever frame rolls gets the seed's first roll.
@@ -196,7 +195,9 @@ public class PlayerTests : GameTest
 		Assert.Same(heart.mySprites[0], heart.myRenderer.sprite);
 		Assert.Equal(9, health.playerHealth);
 
-		drown.CureAllAfflictions(true); // what a town's doctor does
+		Random.InitState(seed);
+		drown.Curse();
+		drown.CureAllAfflictions(true); // what a town's doctor does: heals to the max the curse's cure gives back
 		Assert.False(drown.hypothermia);
 		Assert.False(Overlay(1));
 		Assert.False(drown.afflictionFaces[1].activeSelf);
@@ -379,17 +380,18 @@ public class PlayerTests : GameTest
 		Run(0.04f);
 
 		Swing();
-		Assert.Equal(1, breach.GetComponent<BreakBehavior>().health); // repair and hit: 1 each
+		Assert.Equal(2, breach.GetComponent<BreakBehavior>().health); // a swing lands once: the repair
 		Assert.Equal(9, enemy.health);
 		Assert.Equal(6, otherHealth.playerHealth);
 		Assert.True(player.GetComponentInChildren<PliersBehavior>().damageSound.isPlaying);
 		Swing();
-		Run(0.04f);
-		Assert.True(breach == null);
-		Assert.True(tentacle == null);
+		Assert.Equal(1, breach.GetComponent<BreakBehavior>().health);
 		Assert.Equal(8, enemy.health);
 		Assert.Equal(6, otherHealth.playerHealth); // healing cools down
 		Swing(1.5f); // charged: 2.5 times
+		Run(0.04f);
+		Assert.True(breach == null);
+		Assert.True(tentacle == null);
 		Assert.Equal(6, enemy.health);
 		Assert.Equal(8, otherHealth.playerHealth);
 	}
@@ -404,7 +406,7 @@ public class PlayerTests : GameTest
 		Run(0.04f);
 		Swing();
 		Assert.Equal(8, other.GetComponent<HealthController>().playerHealth);
-		Assert.Equal(8, enemy.health); // pliers and pot
+		Assert.Equal(9, enemy.health); // one hit a swing, however many weapons reach it
 		Assert.True(player.GetComponentInChildren<PotBehavior>().sliceSound.isPlaying);
 	}
 

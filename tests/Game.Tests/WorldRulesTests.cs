@@ -156,11 +156,15 @@ public class WorldRulesTests : WorldTest
 	[InlineData(200f, -1f, -1f, 20f)]
 	public void SpawnAnglesMirrorWithTheChunk(float z, float chunkX, float chunkY, float angle)
 	{
-		var town = Scene<CivilizationSpawnPointBehavior>("TownSpawn");
-		var cave = Scene<CaveSpawnPointBehavior>("CaveSpawn");
+		Host();
+		GameObject chunk = Scene("Chunk");
+		chunk.transform.localScale = new Vector3(chunkX, chunkY, 1);
+		chunk.AddComponent<CaveChunkBehavior>();
+		var town = Child(chunk, "TownSpawn").AddComponent<CivilizationSpawnPointBehavior>();
+		var cave = Child(chunk, "CaveSpawn").AddComponent<CaveSpawnPointBehavior>();
 		town.transform.eulerAngles = cave.transform.eulerAngles = new Vector3(0, 0, z);
-		town.ReceiveChunkScale(chunkX, chunkY);
-		cave.ReceiveChunkScale(chunkX, chunkY);
+		Scenes.Activate();
+		Run(0.02f);
 		Assert.Equal(angle, town.zRotationValue, 3);
 		Assert.Equal(angle, cave.zRotationValue, 3);
 	}
@@ -225,7 +229,9 @@ public class WorldRulesTests : WorldTest
 		var claw = crab.transform.GetChild(0).GetComponent<IDamageable>();
 		claw.ApplyDamage(4, true, Vector3.zero, null, false);
 		Assert.Equal(6, crab.GetComponent<InteriorEnemyDamageController>().health);
-		claw.ApplyDamage(6, true, Vector3.zero, null, false);
+		claw.ApplyDamage(4, true, Vector3.zero, null, false); // within one swing of the last hit: the can-hit gate is shut
+		Assert.Equal(6, crab.GetComponent<InteriorEnemyDamageController>().health);
+		claw.ApplyDamage(6, true, Vector3.zero, null, true); // the override passes through the part
 		Run(0.02f);
 		Assert.True(crab == null);
 	}
@@ -328,7 +334,9 @@ public class WorldRulesTests : WorldTest
 		GameObject old = Scene("OldCave", distance, -100);
 		old.tag = "CaveEntrance";
 		old.AddComponent<BoxCollider2D>();
-		Scene<CaveSpawnPointBehavior>("CaveSpawnPoint", 0, -100).ReceiveChunkScale(1, 1);
+		GameObject chunk = Scene("Chunk", 0, -100);
+		chunk.AddComponent<CaveChunkBehavior>();
+		Child(chunk, "CaveSpawnPoint").AddComponent<CaveSpawnPointBehavior>();
 		Scenes.Activate();
 		Run(0.2f);
 		Assert.Equal(caves, All<NetworkIdentity>("Cave").Count);

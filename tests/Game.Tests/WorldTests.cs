@@ -83,14 +83,14 @@ public abstract class WorldTest : GameTest
 		return GameObject.Find("ChatPanel").GetComponentsInChildren<Text>().Select(t => t.text).ToList();
 	}
 
-	// The cave's sub: the swimmers' target of last resort (nothing in src registers it, so the scene does).
+	// The cave's sub: the swimmers' target of last resort.
 	protected static GameObject CaveSub(float x, float y)
 	{
 		GameObject sub = Scene("InteractableSub", x, y);
 		sub.layer = LayerMask.NameToLayer("Interior");
 		sub.AddComponent<Rigidbody2D>().isKinematic = true;
 		sub.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
-		GameControllerBehavior.caveSubmarine = sub;
+		sub.AddComponent<CaveSubmarineBehavior>();
 		return sub;
 	}
 
@@ -380,13 +380,11 @@ public class WorldTests : WorldTest
 		Host();
 		AIDirectorBehavior director = CaveLevel();
 		Scene<SubStats>("SubStats").subEnginePower = 1;
-		var lone = Scene<CaveSpawnPointBehavior>("CaveSpawnPoint", 0, -100);
-		lone.transform.eulerAngles = new Vector3(0, 0, 30);
+		GameObject chunk = Scene("MirroredChunk", 0, -100);
+		chunk.transform.localScale = new Vector3(1, -1, 1);
+		chunk.AddComponent<CaveChunkBehavior>();
+		Child(chunk, "CaveSpawnPoint").AddComponent<CaveSpawnPointBehavior>().transform.eulerAngles = new Vector3(0, 0, 30);
 		Scenes.Activate();
-		Run(0.2f);
-		Assert.Empty(All<NetworkIdentity>("Cave"));
-
-		lone.ReceiveChunkScale(1, -1);
 		Run(0.2f);
 		var cave = Assert.Single(All<NetworkIdentity>("Cave"));
 		Assert.True(cave.isServer);
