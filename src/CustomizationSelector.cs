@@ -266,7 +266,7 @@ public class CustomizationSelector : MonoBehaviour
 
     /// <summary>
     /// Builds costumes from sprites named Gender_Part_Name. A costume is emitted when the most
-    /// recently seen pant leg, both sleeves and the shirt all carry the same third name segment.
+    /// recently seen pant leg, both sleeves and the shirt all carry the same prefix and name.
     /// This depends on the sprites of one costume coming in together in the order LoadAll returns
     /// them.
     /// </summary>
@@ -593,20 +593,20 @@ public class CustomizationSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// True only when all four sprites are non-null and their third underscore-separated segments
-    /// are equal. Each sprite name needs at least three segments, or name[2] throws.
+    /// True only when all four sprites are non-null and their first and third underscore-separated
+    /// segments are equal. Each sprite name needs at least three segments, or name[2] throws.
     /// </summary>
     static bool SetReady(Sprite s1, Sprite s2, Sprite s3, Sprite s4)
     {
         if (s1 == null || s2 == null || s3 == null || s4 == null) return false;
         string[] name = Regex.Split(s1.name, "_");
-        string n1 = name[2];
+        string n1 = name[0] + "_" + name[2];
         name = Regex.Split(s2.name, "_");
-        string n2 = name[2];
+        string n2 = name[0] + "_" + name[2];
         name = Regex.Split(s3.name, "_");
-        string n3 = name[2];
+        string n3 = name[0] + "_" + name[2];
         name = Regex.Split(s4.name, "_");
-        string n4 = name[2];
+        string n4 = name[0] + "_" + name[2];
 
         if (n1.Equals(n2) && n1.Equals(n3) && n1.Equals(n4))
             return true;

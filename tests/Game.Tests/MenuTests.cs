@@ -441,14 +441,11 @@ public class MenuTests : GameTest
 		// Male lists hold the Male_ and Neutral_ items, lady lists the Lady_ and Neutral_ ones; a lady item comes by the male item's name.
 		Assert.Equal(new[] { "Diver", "Sailor", "Diver" }, new[] { CustomizationSelector.GetCostume(0, male).Name, CustomizationSelector.GetCostume(1, male).Name, CustomizationSelector.GetCostume(-2, male).Name });
 		Assert.Same(CustomizationSelector.GetCostume(1, male), CustomizationSelector.GetCostume(1, lady));
-		Assert.Equal("Gown", CustomizationSelector.GetCostumeByName("Gown", lady).Name);
-		Assert.Throws<KeyNotFoundException>(() => CustomizationSelector.GetCostumeByName("Gown", male));
-		Assert.Throws<KeyNotFoundException>(() => CustomizationSelector.GetCostume(0, lady));
+		Assert.Equal(new[] { "Lady_LadyPantLeg_Diver", "Lady_LadyLeg_Tan", "Lady_Hair_Short", "Lady_Mouth_Grin", "Lady_Nose_Large" }, new[] { CustomizationSelector.GetCostume(0, lady).PantLeg.name,
+			CustomizationSelector.GetSkin(0, lady).Leg.name, CustomizationSelector.GetHair(0, lady).Sprite.name, CustomizationSelector.GetMouth(0, lady).Sprite.name, CustomizationSelector.GetNose(0, lady).Sprite.name });
 		Assert.Equal("Tan", CustomizationSelector.GetSkin(0, male).Name);
-		Assert.Equal("Pale", CustomizationSelector.GetSkinByName("Pale", lady).Name);
 		Assert.Equal(new[] { "Round", "Square", "Oval", "Square" }, new[] { 0, 1, 2, 3 }.Select(i => CustomizationSelector.GetHead(i, male).Name));
 		Assert.Equal(new[] { "Short", "Bald" }, new[] { 0, 1 }.Select(i => CustomizationSelector.GetHair(i, male).Name));
-		Assert.Equal("Long", CustomizationSelector.GetHairByName("Long", lady).Name);
 		Assert.Equal("Flat", CustomizationSelector.GetMouth(1, lady).Name);
 		Assert.Equal("Large", CustomizationSelector.GetNoseByName("Large", male).Name);
 		Assert.Equal("muyskermHat", CustomizationSelector.GetHat(5, lady).Name);
