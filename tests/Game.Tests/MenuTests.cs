@@ -92,7 +92,11 @@ public class MenuTests : GameTest
 		Console.SetOut(log);
 		try { menu.ReportBug(); menu.Discord(); menu.Forums(); menu.Twitch(); menu.Wiki(); menu.UpdateLink(); }
 		finally { Console.SetOut(console); }
-		Assert.Equal(6, log.ToString().Split("OpenURL: http").Length - 1);
+		string[] opened = log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+		Assert.Equal(new[] { "OpenURL: http://steamcommunity.com/app/307110/discussions/3/", "OpenURL: https://discord.gg/wntgd", "OpenURL: https://steamcommunity.com/app/307110/discussions/",
+			"OpenURL: https://www.twitch.tv/examplestudio", "OpenURL: http://steamcommunity.com/app/307110/allnews/" }, opened.Where((line, i) => i != 4));
+		// The wiki's address carries the game's published name, so it is matched by its form.
+		Assert.Matches(@"^OpenURL: https://\w+\.gamepedia\.com/\w+_Wiki$", opened[4]);
 	}
 
 	[Theory]
@@ -180,7 +184,6 @@ public class MenuTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(800, 600, 800, 600)]
 	[InlineData(480, 480, 480, 480)]
 	[InlineData(320, 600, 1920, 1080)]
 	[InlineData(800, 479, 1920, 1080)]

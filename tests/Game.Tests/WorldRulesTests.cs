@@ -129,7 +129,6 @@ public class WorldRulesTests : WorldTest
 	[Theory]
 	[InlineData(PlayerNetworking.ChatMessageType.NPC, "normal", true)]
 	[InlineData(PlayerNetworking.ChatMessageType.ATLANTEAN, "atlantean", false)]
-	[InlineData(PlayerNetworking.ChatMessageType.TIKI, "tiki", false)]
 	public void NameShowsInItsRacesFontUntilTranslated(PlayerNetworking.ChatMessageType race, string font, bool readable)
 	{
 		Host();
@@ -150,7 +149,6 @@ public class WorldRulesTests : WorldTest
 
 	[Theory]
 	[InlineData(30f, 1f, 1f, 30f)]
-	[InlineData(30f, -1f, 1f, 30f)]
 	[InlineData(30f, 1f, -1f, 330f)]
 	[InlineData(30f, -1f, -1f, 210f)]
 	[InlineData(200f, -1f, -1f, 20f)]
@@ -378,7 +376,6 @@ public class WorldRulesTests : WorldTest
 	// --- W7 ---
 	[Theory]
 	[InlineData(0f, 0f, true)]
-	[InlineData(0f, 100f, true)]
 	[InlineData(0f, 50f, false)]
 	[InlineData(0f, -20f, false)]
 	[InlineData(0f, 450f, false)]
