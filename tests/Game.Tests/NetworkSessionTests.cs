@@ -536,6 +536,9 @@ public class NetworkSessionTests : GameTest
 		GameObject other = AddRemotePlayer(p => { for (int i = 0; i < 11; i++) typeof(PlayerIdentification).GetField(afflictions[i]).SetValue(p, on[i]); });
 		Run(0.1f);
 		Assert.Equal(on, other.GetComponent<PlayerIdentification>().drownBehavior.afflictionFaces.Select(f => f.activeSelf));
+		other.GetComponent<PlayerIdentification>().CmdSetHypothermia(true);
+		Run(0.02f);
+		Assert.True(other.GetComponent<PlayerIdentification>().drownBehavior.afflictionFaces[1].activeSelf);
 	}
 
 	[Fact]

@@ -1,4 +1,8 @@
 // Stand-in for UnityEngine.Networking.NetworkIdentity and NetworkInstanceId (UNET, not rebuilt): an object's id and its server/client/local-player state in one process.
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
 namespace UnityEngine.Networking {
 	public struct NetworkInstanceId {
 		readonly uint m_Value;
@@ -15,6 +19,8 @@ namespace UnityEngine.Networking {
 	public class NetworkIdentity : MonoBehaviour {
 		NetworkInstanceId m_NetId;
 		bool onServer, startedServer, startedClient;
+		// Hooked SyncVars as last synced: UNET calls the hook on every copy when the value changes; with no weaver, the sync (each LateUpdate) notices it.
+		Dictionary<(NetworkBehaviour b, FieldInfo f), object> synced;
 		// Scene objects are reset when the server stops; objects given to NetworkServer.Spawn are destroyed.
 		internal bool sceneObject = true;
 
@@ -34,12 +40,29 @@ namespace UnityEngine.Networking {
 			onServer |= server;
 			NetworkBehaviour[] bs = GetComponents<NetworkBehaviour>();
 			if (isServer && !startedServer) { startedServer = true; foreach (var b in bs) b.OnStartServer(); }
-			if (NetworkClient.active && !startedClient) { startedClient = true; foreach (var b in bs) b.OnStartClient(); }
+			if (NetworkClient.active && !startedClient) {
+				startedClient = true;
+				synced = new Dictionary<(NetworkBehaviour b, FieldInfo f), object>();
+				foreach (var b in bs) foreach (FieldInfo f in b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (f.GetCustomAttribute<SyncVarAttribute>()?.hook != null) synced[(b, f)] = f.GetValue(b);
+				foreach (var b in bs) b.OnStartClient();
+			}
+		}
+
+		void LateUpdate() {
+			if (synced == null) return;
+			foreach (var k in synced.Keys.ToArray()) {
+				object v = k.f.GetValue(k.b);
+				if (Equals(v, synced[k])) continue;
+				synced[k] = v;
+				EngineLoop.Send(k.b, k.f.GetCustomAttribute<SyncVarAttribute>().hook, v);
+			}
 		}
 
 		internal void Clear() {
 			m_NetId = default(NetworkInstanceId);
 			onServer = startedServer = startedClient = isLocalPlayer = false;
+			synced = null;
 			sceneObject = true;
 		}
 	}
