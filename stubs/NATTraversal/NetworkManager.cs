@@ -44,6 +44,7 @@ namespace NATTraversal {
 		public void StartHostAll(string bindIP, int maxConnections, bool matchAdvertise, string matchPassword, int eloScore, int requestDomain, int hostPort) {
 			serverBindAddress = bindIP;
 			networkPort = hostPort;
+			this.maxConnections = maxConnections;
 			if (StartHost() == null || !useUnityMatchmaking) return;
 			string name = externalIP + "|" + bindIP + "|" + externalIPv6 + "|" + "|" + hostPort + "|" + (natHelper != null ? natHelper.guid : 0);
 			matchID = NetworkMatch.Publish(this, name, maxConnections).networkId;

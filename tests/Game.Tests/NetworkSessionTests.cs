@@ -217,6 +217,14 @@ public class NetworkSessionTests : GameTest
 		Networked("Bot", typeof(CrewMember));
 		Run(0.6f);
 		Assert.Equal(ips + "Deep|2|PlayMenu|unselected|", heard());
+		bool[] joined = Enumerable.Range(0, 5).Select(i => {
+			GameObject g = new GameObject("RemoteClient");
+			g.SetActive(false);
+			NetworkManager remote = g.AddComponent<NetworkManager>();
+			remote.networkAddress = NetworkManagerBehavior.privateIP;
+			return remote.StartClient().isConnected;
+		}).ToArray();
+		Assert.Equal(new[] { true, true, true, true, false }, joined);
 	}
 
 	[Theory]

@@ -15,6 +15,7 @@ namespace UnityEngine.Networking {
 		public int networkPort = 7777;
 		public string serverBindAddress = "";
 		public bool serverBindToIP;
+		public int maxConnections = 4;
 		public GameObject playerPrefab;
 		public string onlineScene = "";
 		public string offlineScene = "";
@@ -54,12 +55,12 @@ namespace UnityEngine.Networking {
 			return client;
 		}
 
-		// Connects only to a server listening on (networkAddress, networkPort) in the process; else OnClientDisconnect.
+		// Connects only to a server listening on (networkAddress, networkPort) in the process and not full; else OnClientDisconnect.
 		public NetworkClient StartClient() {
 			NetworkClient c = client = new NetworkClient(this);
 			OnStartClient(c);
 			NetworkServerSimple server = NetworkServerSimple.Find(networkAddress, networkPort);
-			if (server == null) {
+			if (server == null || server.Full) {
 				Debug.LogWarning("Failed to connect to " + networkAddress + ":" + networkPort);
 				c.connection = new NetworkConnection { address = networkAddress };
 				ConnectFailed(c.connection);

@@ -118,6 +118,9 @@ namespace UnityEngine.Networking {
 			if (listening.TryGetValue(port, out s) && s == this) listening.Remove(port);
 		}
 
+		// A manager's server takes up to its maxConnections remote clients (the host's own aside), as UNET's host topology does.
+		internal bool Full { get { return manager != null && conns.FindAll(c => !c.local).Count >= manager.maxConnections; } }
+
 		internal static NetworkServerSimple Find(string address, int port) {
 			NetworkServerSimple s;
 			return listening.TryGetValue(port, out s) && (string.IsNullOrEmpty(s.address) || s.address == address) ? s : null;
