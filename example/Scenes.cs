@@ -1,5 +1,7 @@
 // Unity's part: builds in code the objects each scene holds that the scripts find by name or are handed in the inspector, and wires the UI events as the scene files do.
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using NATTraversal;
 using UnityEngine;
 using UnityEngine.Events;
@@ -110,6 +112,11 @@ public static class Scenes
 		manager.myNATHelper = g.AddComponent<NATHelper>();
 		manager.alternateIPSourceAddress = "127.0.0.1";
 		manager.alternateIPSourcePort = AlternateIPSource.Start();
+		// The web address sources: a closed port on 127.0.0.1 refuses them (as offline), so the alternate source answers.
+		TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+		closed.Start();
+		manager.webIPv4SourceAddress = manager.webIPv6SourceAddress = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/";
+		closed.Stop();
 		g.AddComponent<MidGameJoiningHandler>();
 		g.AddComponent<TeldavikSteamLobbyAttempt>();
 		manager.playerPrefab = PlayerPrefab();

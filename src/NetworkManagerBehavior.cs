@@ -35,6 +35,9 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     // The alternate public-address source (a TCP service that answers the caller's address).
     public string alternateIPSourceAddress = "203.0.113.10";
     public int alternateIPSourcePort = 61112;
+    // The web public-address sources (each answers the caller's IPv4 / IPv6 address over HTTP).
+    public string webIPv4SourceAddress = "http://ipv4.icanhazip.com";
+    public string webIPv6SourceAddress = "http://ipv6.icanhazip.com";
 
     //Post my playerNetworking once my player spawns in
     public static short myPlayerControllerID;
@@ -1485,7 +1488,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
 
     //Obtain the IPv4 address and run the appropriate methods leading from that.
     private IEnumerator GetIPv4Address() {
-        UnityWebRequest web = UnityWebRequest.Get("http://ipv4.icanhazip.com");
+        UnityWebRequest web = UnityWebRequest.Get(webIPv4SourceAddress);
         yield return web.Send();
 
         // Cleared before checking the result, so GetPublicIP can stop waiting on IPv4 even on a
@@ -1528,7 +1531,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     //Obtain the IPv6 address as a preference that stands over the other source.
     //This needs to remain separate from the IPv4 method to avoid Coroutine termination.
     private IEnumerator GetIPv6Address() {
-        UnityWebRequest web = UnityWebRequest.Get("http://ipv6.icanhazip.com");
+        UnityWebRequest web = UnityWebRequest.Get(webIPv6SourceAddress);
         yield return web.Send();
 
         // Cleared whether or not the request succeeded, so a missing IPv6 never blocks
@@ -1536,7 +1539,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         // reply sets them to "Nil".
         gettingPrimaryIPv6 = false;
         if (web.isNetworkError) {
-            Debug.LogError("Couldn't get IPv6 address from ipv6.icanhazip.com");
+            Debug.LogError("Couldn't get IPv6 address from " + webIPv6SourceAddress);
         } else {
             byte[] data = web.downloadHandler.data;
             string ipv6String = Encoding.UTF8.GetString(data);

@@ -75,6 +75,24 @@ public class NetworkSessionTests : GameTest
 		return ((IPEndPoint)listener.LocalEndpoint).Port;
 	}
 
+	// A web source on 127.0.0.1 answering a request with the text.
+	static string WebSource(string answer)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		HttpListener web = new HttpListener();
+		web.Prefixes.Add(url);
+		web.Start();
+		web.GetContextAsync().ContinueWith(t => {
+			byte[] b = Encoding.ASCII.GetBytes(answer);
+			t.Result.Response.OutputStream.Write(b, 0, b.Length);
+			t.Result.Response.Close();
+		});
+		return url;
+	}
+
 	// The drowning script sits five levels under the player, its eleven affliction faces rigged (shown).
 	static void RigDrowning(GameObject prefab)
 	{
@@ -157,22 +175,24 @@ public class NetworkSessionTests : GameTest
 		Assert.True(NetworkManagerBehavior.privateIPv6 == "Nil" || IPAddress.TryParse(NetworkManagerBehavior.privateIPv6, out any));
 	}
 
-	// N3: the web source fails on this machine (no internet); the alternate source is a local listener.
+	// N3: the web source answers (a local listener), else it refuses (a closed local port, as the start sets it) and the alternate source (a local listener) answers.
 	[Theory]
+	[InlineData("web", "198.51.100.7", true, null)]
 	[InlineData("own address", "127.0.0.1", true, "Alternate public IP source succeeded!")]
 	[InlineData("garbage\n", "", false, "Alternate public IP source failed to return IP")]
-	public void PublicAddressFallsBackToTheAlternateSource(string answer, string publicIP, bool ready, string log)
+	public void PublicAddressComesFromTheWebElseTheAlternateSource(string answer, string publicIP, bool ready, string log)
 	{
 		LoadScene("PlayMenu");
-		if (answer != "own address") Manager.alternateIPSourcePort = Listener(answer);
+		if (answer == "web") Manager.webIPv4SourceAddress = WebSource(publicIP + "\n");
+		else if (answer != "own address") Manager.alternateIPSourcePort = Listener(answer);
 		SettleAddresses();
-		Assert.True(NetworkManagerBehavior.firstIPCheckerFailed);
-		Assert.True(NetworkManagerBehavior.secondIPCheckerFailed);
+		Assert.Equal(log != null, NetworkManagerBehavior.firstIPCheckerFailed);
+		Assert.Equal(log != null, NetworkManagerBehavior.secondIPCheckerFailed);
 		Assert.Equal(publicIP, NetworkManagerBehavior.publicIP);
 		Assert.NotEqual(0UL, NetworkManagerBehavior.natHelperGUID);
 		Assert.True(NetworkManagerBehavior.checkedMatchmakerStability);
 		Assert.Equal(ready, Manager.onlineReady);
-		Assert.Equal(log, TechLog);
+		if (log != null) Assert.Equal(log, TechLog);
 	}
 
 	[Theory]
