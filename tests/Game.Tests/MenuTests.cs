@@ -92,7 +92,7 @@ public class MenuTests : GameTest
 		Console.SetOut(log);
 		try { menu.ReportBug(); menu.Discord(); menu.Forums(); menu.Twitch(); menu.Wiki(); menu.UpdateLink(); }
 		finally { Console.SetOut(console); }
-		string[] opened = log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+		string[] opened = log.ToString().Split(Environment.NewLine).Where(line => line.StartsWith("OpenURL: ")).ToArray(); // the address thread may log meanwhile
 		Assert.Equal(new[] { "OpenURL: http://steamcommunity.com/app/307110/discussions/3/", "OpenURL: https://discord.gg/wntgd", "OpenURL: https://steamcommunity.com/app/307110/discussions/",
 			"OpenURL: https://www.twitch.tv/examplestudio", "OpenURL: http://steamcommunity.com/app/307110/allnews/" }, opened.Where((line, i) => i != 4));
 		// The wiki's address carries the game's published name, so it is matched by its form.
