@@ -5,6 +5,9 @@ using System.Diagnostics;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -64,6 +67,25 @@ public abstract class GameTest : IDisposable
 		Stopwatch watch = Stopwatch.StartNew();
 		while (!done() && watch.Elapsed.TotalSeconds < limitSeconds) { Run(0.02f); Thread.Sleep(5); }
 		Assert.True(done(), "timed out");
+	}
+
+	/// <summary>A web address on 127.0.0.1 that answers its first request with the text, or with null a closed port that refuses.</summary>
+	protected static string WebSource(string answer)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		if (answer == null) return url;
+		HttpListener web = new HttpListener();
+		web.Prefixes.Add(url);
+		web.Start();
+		web.GetContextAsync().ContinueWith(t => {
+			byte[] body = Encoding.UTF8.GetBytes(answer);
+			t.Result.Response.OutputStream.Write(body, 0, body.Length);
+			t.Result.Response.Close();
+		});
+		return url;
 	}
 
 	/// <summary>Loads a scene as the start does: the scene builders make its objects.</summary>

@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
-using System.Net.Sockets;
-using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -104,21 +102,7 @@ public class MenuTests : GameTest
 	[InlineData(false, "Could not fetch the leaderboard.")]
 	public void LeaderboardFetchesItsEntries(bool serving, string shown)
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		using HttpListener server = new HttpListener();
-		if (serving)
-		{
-			server.Prefixes.Add(url);
-			server.Start();
-			server.GetContextAsync().ContinueWith(t => {
-				byte[] body = Encoding.UTF8.GetBytes(shown);
-				t.Result.Response.OutputStream.Write(body, 0, body.Length);
-				t.Result.Response.Close();
-			});
-		}
+		string url = WebSource(serving ? shown : null);
 		LoadScene("MainMenu");
 		GameObject window = GameObject.Find("LeaderBoardWindow");
 		window.GetComponent<LeaderboardWindowBehavior>().leaderboardURL = url;

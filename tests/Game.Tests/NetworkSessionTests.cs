@@ -75,24 +75,6 @@ public class NetworkSessionTests : GameTest
 		return ((IPEndPoint)listener.LocalEndpoint).Port;
 	}
 
-	// A web source on 127.0.0.1 answering a request with the text.
-	static string WebSource(string answer)
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		HttpListener web = new HttpListener();
-		web.Prefixes.Add(url);
-		web.Start();
-		web.GetContextAsync().ContinueWith(t => {
-			byte[] b = Encoding.ASCII.GetBytes(answer);
-			t.Result.Response.OutputStream.Write(b, 0, b.Length);
-			t.Result.Response.Close();
-		});
-		return url;
-	}
-
 	// The drowning script sits five levels under the player, its eleven affliction faces rigged (shown).
 	static void RigDrowning(GameObject prefab)
 	{
