@@ -220,7 +220,7 @@ public static class Scenes
 		NetworkManagerObject();
 		Obj("Curtains").AddComponent<Animator>().gameObject.AddComponent<CurtainBehavior>();
 		Obj("OnlineMenuCanvas");
-		Obj("GameSessionOptions").AddComponent<GameSessionOptions>();
+		Obj("GameSessionOptions").AddComponent<NetworkIdentity>().gameObject.AddComponent<GameSessionOptions>();
 		GameObject p = Obj("CustomGameOptionsPanel");
 		CustomGameOptionsPanelBehavior panel = p.AddComponent<CustomGameOptionsPanelBehavior>();
 		panel.toggle = Toggle("CustomGameToggle", p, panel.Toggled);

@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 /// The host's custom game settings, synced to every player.
 /// </summary>
 public class GameSessionOptions : NetworkBehaviour {
-	[SyncVar] public bool customGame;
+	[SyncVar(hook = "SetCustomGame")] public bool customGame;
 	[SyncVar] public bool allowMidGameJoining;
 	[SyncVar] public bool playersReplaceBots;
 	[SyncVar] public bool safeDynamite;
@@ -15,7 +15,6 @@ public class GameSessionOptions : NetworkBehaviour {
 	[SyncVar] public int startingPlayerHealth;
 	[SyncVar] public int startingSubHealth;
 
-	public static bool customGameStatic;
 	public static bool staticAllowMidgameJoining;
 	public static bool staticPlayersReplaceBots;
 
@@ -23,8 +22,18 @@ public class GameSessionOptions : NetworkBehaviour {
 		GameControllerBehavior.gameSessionOptions = this;
 	}
 
+	// A player who joins after the toggle gets the synced value, not its hook.
+	public override void OnStartClient() {
+		base.OnStartClient();
+		CheatCheckerBehavior.cheatedOrCustomGame |= customGame;
+	}
+
+	void SetCustomGame(bool custom) {
+		customGame = custom;
+		CheatCheckerBehavior.cheatedOrCustomGame = custom;
+	}
+
 	public static void ClearAllStatics() {
-		customGameStatic = false;
 		staticAllowMidgameJoining = false;
 		staticPlayersReplaceBots = false;
 	}

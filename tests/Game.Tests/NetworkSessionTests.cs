@@ -458,16 +458,23 @@ public class NetworkSessionTests : GameTest
 
 	// N7
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void GameEndRunsOnceInOrderAndRestartsIntoTheNamedScene(bool custom)
+	[InlineData(false, false)]
+	[InlineData(true, false)]
+	[InlineData(true, true)]
+	public void GameEndRunsOnceInOrderAndRestartsIntoTheNamedScene(bool custom, bool received)
 	{
 		LoadScene("OnlineMenu");
 		SettleAddresses();
 		NetworkManagerBehavior manager = Manager;
 		manager.StartLANHost();
 		Run(0.1f);
-		GameObject.Find("CustomGameToggle").GetComponent<Toggle>().isOn = custom; // the lobby's custom-game toggle
+		if (received) // a joined player's copy: the host's synced value arrives, the static flag unset
+		{
+			GameControllerBehavior.gameSessionOptions.customGame = true;
+			Assert.False(CheatCheckerBehavior.cheatedOrCustomGame);
+		}
+		else GameObject.Find("CustomGameToggle").GetComponent<Toggle>().isOn = custom; // the lobby's custom-game toggle
+		Run(0.1f); // a frame's sync runs the SyncVar hooks
 		GameObject player = NetworkManagerBehavior.myLocalPlayer;
 		GameControllerBehavior.submarine = new GameObject("Sub");
 		NavigationConsoleBehavior nav = new GameObject("Nav").AddComponent<NavigationConsoleBehavior>();
