@@ -69,17 +69,13 @@ public class CustomizationSelector : MonoBehaviour
     }
     public static Costume GetCostume(int i, Gender g)
     {
-        // The index comes from the male list even for female requests, so a female costume is
-        // reached only through the male costume of the same name. A negative i wraps to its
-        // absolute remainder, e.g. i = -7 with 5 costumes gives -7 % 5 = -2, so index 2. An empty
-        // list makes the modulo divide by zero.
-        int index = Mathf.Abs(i % costumesMale.Length);
+        // The index comes from the female list for female requests and from the male list
+        // otherwise. A negative i wraps to its absolute remainder, e.g. i = -7 with 5 costumes
+        // gives -7 % 5 = -2, so index 2. An empty list makes the modulo divide by zero.
+        Costume[] costumes = g == Gender.Female ? costumesFemale : costumesMale;
+        int index = Mathf.Abs(i % costumes.Length);
         
-        Costume c = costumesMale[index];
-        // For Gender.Female the name must also be a key in the female dictionary, or the lookup
-        // throws KeyNotFoundException. Neutral costumes are in both dictionaries, so they always
-        // pass this step.
-        if (g == Gender.Female) c = GetCostumeByName(c.Name, g);
+        Costume c = costumes[index];
         // Items are shared static instances, so these flags are rewritten on every fetch and are
         // seen by every holder of the same object.
         c.SetUnlocked(PublicItemVariables.CheckUnlocked(c.Name));
@@ -105,10 +101,10 @@ public class CustomizationSelector : MonoBehaviour
     public static Skin GetSkin(int i, Gender g)
     {
         
-        // Works like GetCostume: a negative i wraps to its absolute remainder, the female skin is
-        // found by the male skin's name, and an empty male list makes the modulo divide by zero.
-        Skin s = skinsMale[Mathf.Abs(i % skinsMale.Length)];
-        if (g == Gender.Female) s = GetSkinByName(s.Name, g);
+        // Works like GetCostume: a negative i wraps to its absolute remainder, a female request
+        // reads the female list, and an empty list makes the modulo divide by zero.
+        Skin[] skins = g == Gender.Female ? skinsFemale : skinsMale;
+        Skin s = skins[Mathf.Abs(i % skins.Length)];
         s.SetUnlocked(PublicItemVariables.CheckUnlocked(s.Name));
         s.SetPurchased(PublicItemVariables.CheckPurchased(s.Name));
         return s;
@@ -166,10 +162,9 @@ public class CustomizationSelector : MonoBehaviour
     public static Hair GetHair(int i, Gender g)
     {
         
-        // The female hair is looked up by the male hair's name, so it must exist under that name
-        // in the female dictionary.
-        Hair h = hairsMale[Mathf.Abs(i % hairsMale.Length)];
-        if (g == Gender.Female) h = GetHairByName(h.Name, g);
+        // A female request reads the female list.
+        Hair[] hairs = g == Gender.Female ? hairsFemale : hairsMale;
+        Hair h = hairs[Mathf.Abs(i % hairs.Length)];
         h.SetUnlocked(PublicItemVariables.CheckUnlocked(h.Name));
         h.SetPurchased(PublicItemVariables.CheckPurchased(h.Name));
         return h;
@@ -222,10 +217,9 @@ public class CustomizationSelector : MonoBehaviour
     public static Mouth GetMouth(int i, Gender g)
     {
         
-        // The female mouth is looked up by the male mouth's name. An empty male list makes the
-        // modulo divide by zero.
-        Mouth m = mouthsMale[Mathf.Abs(i % mouthsMale.Length)];
-        if (g == Gender.Female) m = GetMouthByName(m.Name, g);
+        // A female request reads the female list. An empty list makes the modulo divide by zero.
+        Mouth[] mouths = g == Gender.Female ? mouthsFemale : mouthsMale;
+        Mouth m = mouths[Mathf.Abs(i % mouths.Length)];
         m.SetUnlocked(PublicItemVariables.CheckUnlocked(m.Name));
         m.SetPurchased(PublicItemVariables.CheckPurchased(m.Name));
         return m;
@@ -245,10 +239,9 @@ public class CustomizationSelector : MonoBehaviour
     public static Nose GetNose(int i, Gender g)
     {
         
-        // The female nose is looked up by the male nose's name. An empty male list makes the
-        // modulo divide by zero.
-        Nose n = nosesMale[Mathf.Abs(i % nosesMale.Length)];
-        if (g == Gender.Female) n = GetNoseByName(n.Name, g);
+        // A female request reads the female list. An empty list makes the modulo divide by zero.
+        Nose[] noses = g == Gender.Female ? nosesFemale : nosesMale;
+        Nose n = noses[Mathf.Abs(i % noses.Length)];
         n.SetUnlocked(PublicItemVariables.CheckUnlocked(n.Name));
         n.SetPurchased(PublicItemVariables.CheckPurchased(n.Name));
         return n;

@@ -425,10 +425,10 @@ public class MenuTests : GameTest
 
 		var male = CustomizationSelector.Gender.Male;
 		var lady = CustomizationSelector.Gender.Female;
-		// Male lists hold the Male_ and Neutral_ items, lady lists the Lady_ and Neutral_ ones; a lady item comes by the male item's name.
+		// Male lists hold the Male_ and Neutral_ items, lady lists the Lady_ and Neutral_ ones; a lady item comes by its index in the lady list.
 		Assert.Equal(new[] { "Diver", "Sailor", "Diver" }, new[] { CustomizationSelector.GetCostume(0, male).Name, CustomizationSelector.GetCostume(1, male).Name, CustomizationSelector.GetCostume(-2, male).Name });
 		Assert.Same(CustomizationSelector.GetCostume(1, male), CustomizationSelector.GetCostume(1, lady));
-		Assert.Equal(new[] { "Lady_LadyPantLeg_Diver", "Lady_LadyLeg_Tan", "Lady_Hair_Short", "Lady_Mouth_Grin", "Lady_Nose_Large" }, new[] { CustomizationSelector.GetCostume(0, lady).PantLeg.name,
+		Assert.Equal(new[] { "Lady_LadyPantLeg_Gown", "Lady_LadyLeg_Pale", "Lady_Hair_Long", "Lady_Mouth_Smile", "Lady_Nose_Small" }, new[] { CustomizationSelector.GetCostume(0, lady).PantLeg.name,
 			CustomizationSelector.GetSkin(0, lady).Leg.name, CustomizationSelector.GetHair(0, lady).Sprite.name, CustomizationSelector.GetMouth(0, lady).Sprite.name, CustomizationSelector.GetNose(0, lady).Sprite.name });
 		Assert.Equal("Tan", CustomizationSelector.GetSkin(0, male).Name);
 		Assert.Equal(new[] { "Round", "Square", "Oval", "Square" }, new[] { 0, 1, 2, 3 }.Select(i => CustomizationSelector.GetHead(i, male).Name));
