@@ -396,10 +396,15 @@ public partial class PlayMenuManagerBehavior : MonoBehaviour
             TeldavikSteamLobbyAttempt.lobbyName = inputLobbyName.text;
             if (usePassword)
             {
-                // The password is copied only when the checkbox is on; with it off, whatever these
-                // fields held before is left as it was.
+                // The password is copied only when the checkbox is on; with it off, these fields
+                // are cleared so an earlier lobby's password does not carry over.
                 TeldavikSteamLobbyAttempt.lobbyPassword = inputPassword.text;
                 NetworkManagerBehavior.plainTextLobbyPassForCheck = inputPassword.text;
+            }
+            else
+            {
+                TeldavikSteamLobbyAttempt.lobbyPassword = string.Empty;
+                NetworkManagerBehavior.plainTextLobbyPassForCheck = "Nil";
             }
             NetworkManagerBehavior.LANLobbyName = inputLobbyName.text;
             NetworkManagerBehavior.LANGame = false;
@@ -577,9 +582,7 @@ public partial class PlayMenuManagerBehavior : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
         {
-            // Enter in the online name field skips HostONLINE's Steam and name checks and goes
-            // straight to the password step.
-            ShowPasswordButton();
+            HostONLINE();
         }
     }
 

@@ -342,6 +342,17 @@ public class MenuTests : GameTest
 		Assert.True(NetworkManagerBehavior.onlineGame && NetworkManagerBehavior.isLANHost && !NetworkManagerBehavior.LANGame);
 		Assert.Equal("192.168.1.20", NetworkManager.singleton.serverBindAddress);
 		Assert.Equal("", NetworkManagerBehavior.privateIPv6);
+
+		// Back in the play menu, a lobby hosted with the checkbox off keeps no earlier password.
+		Manager.CallFireOnGameEnd();
+		Run(1.1f);
+		menu = GameObject.Find("PlayMenuManager").GetComponent<PlayMenuManagerBehavior>();
+		RunUntil(() => Manager.onlineReady, 45);
+		menu.HostButton();
+		Type("HostLobbyNameField", "Shallow Lobby");
+		menu.StartOnlineHost();
+		Run(1.1f);
+		Assert.Equal(("Shallow Lobby", "", "Nil"), (TeldavikSteamLobbyAttempt.lobbyName, TeldavikSteamLobbyAttempt.lobbyPassword, NetworkManagerBehavior.plainTextLobbyPassForCheck));
 	}
 
 	[Fact]
@@ -404,6 +415,8 @@ public class MenuTests : GameTest
 		Field("HostLobbyNameField").text = "Deep Lobby";
 		menu.HostONLINE();
 		Assert.Equal(offline, TextOf("TechLogText"));
+		Assert.Null(GameObject.Find("HostONLINEPasswordButton"));
+		Type("HostLobbyNameField", "Deep Lobby");
 		Assert.Null(GameObject.Find("HostONLINEPasswordButton"));
 		Run(1.1f);
 		Assert.Equal("PlayMenu", Scene);
