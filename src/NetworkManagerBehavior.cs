@@ -484,8 +484,9 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
 
     public void StartClientFromLANLobby() {
         // A normal join, or a mid-game join once the host has signalled ready, connects now.
-        // Otherwise it is deferred, so nobody joins a match that is not ready.
-        if (!MidGameJoiningHandler.singleton.joiningMidgame || MidGameJoiningHandler.readyToJoin) {
+        // Otherwise it is deferred, so nobody joins a match that is not ready. With no mid-game
+        // handler it connects now.
+        if (MidGameJoiningHandler.singleton == null || !MidGameJoiningHandler.singleton.joiningMidgame || MidGameJoiningHandler.readyToJoin) {
             // Started by name so it can be stopped by name. If no client connection arrives within
             // 20 seconds, the game is ended.
             StartCoroutine("CheckForMiscellaneousOnlineConnectionTimeout");
@@ -507,7 +508,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     // Joins the host the Steam lobby left in the host fields: by its match (OnMatchList) when
     // matchmaking is on, else without relay. True first waits for a mid-game join's ready.
     public void StartClientFromSteamLobby(bool waitForMidGameReady) {
-        if (waitForMidGameReady && MidGameJoiningHandler.singleton.joiningMidgame && !MidGameJoiningHandler.readyToJoin) {
+        if (waitForMidGameReady && MidGameJoiningHandler.singleton != null && MidGameJoiningHandler.singleton.joiningMidgame && !MidGameJoiningHandler.readyToJoin) {
             StartCoroutine(DeferStartingClientForMidGameJoining(true));
             return;
         }
@@ -1563,7 +1564,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
 
     /// <summary>
     /// Sets gettingSecondaryIP before connecting, so GetPublicIP keeps waiting until ReadExternalIP
-    /// clears it. If the connect callback never reaches ReadExternalIP, the flag stays raised.
+    /// clears it, or the connect callback does when the connection fails.
     /// </summary>
     private void FetchAlternateExternalIP() { //This checks for an alternate IP on top of what was validated from ICanHazIP's api.
         //This method is for players behind carrier grade NATs.
@@ -1582,6 +1583,15 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     /// </summary>
     void ReadAlternateExternalIP(IAsyncResult results) {
         //Reads the address that the alternate source feeds back to our client stream.
+        try {
+            IPFetcher.EndConnect(results);
+        } catch (Exception e) {
+            Debug.LogError("Alternate public IP source could not be reached: " + e.Message);
+            secondIPCheckerFailed = true;
+            IPFetcher.Close();
+            gettingSecondaryIP = false;
+            return;
+        }
         stream = IPFetcher.GetStream();
         if (stream.CanRead) {
             ReadExternalIP();

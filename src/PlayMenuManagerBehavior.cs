@@ -319,11 +319,14 @@ public partial class PlayMenuManagerBehavior : MonoBehaviour
             networkInterfaceDropdown.AddOptions(interfaceListMenu);
 
             //automatically picks one to select to avoid more clicking
-            NetworkManager.singleton.serverBindToIP = true;
             // The first adapter is bound at once so the player can confirm without touching the
-            // dropdown; this indexes element 0, so it needs at least one private IP.
-            NetworkManager.singleton.serverBindAddress = NetworkManagerBehavior.allPrivateIPs[0].ip;
-            Debug.Log("Network manager server bound to IP " + NetworkManager.singleton.serverBindAddress + " whose interface name is " + NetworkManagerBehavior.allPrivateIPs[0].name);
+            // dropdown; with no private IP nothing is bound.
+            if (NetworkManagerBehavior.allPrivateIPs.Count > 0)
+            {
+                NetworkManager.singleton.serverBindToIP = true;
+                NetworkManager.singleton.serverBindAddress = NetworkManagerBehavior.allPrivateIPs[0].ip;
+                Debug.Log("Network manager server bound to IP " + NetworkManager.singleton.serverBindAddress + " whose interface name is " + NetworkManagerBehavior.allPrivateIPs[0].name);
+            }
         }
         else
         {
