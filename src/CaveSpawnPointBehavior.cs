@@ -110,7 +110,7 @@ public partial class CaveSpawnPointBehavior : MonoBehaviour {
     {
         // Runs only while the counter is above 2, so it reads the overlap results FixedUpdate
         // gathered during the same frames.
-        if (NetworkManagerBehavior.myPlayerNetworking.isServer && framesBeforeMakingCave > 2 && !foundAnotherCave)
+        if (NetworkManagerBehavior.myPlayerNetworking != null && NetworkManagerBehavior.myPlayerNetworking.isServer && framesBeforeMakingCave > 2 && !foundAnotherCave)
         {
             if (potentialCaves != null)
             {

@@ -38,6 +38,7 @@ public class CaveSpineDestroyerBehavior : MonoBehaviour {
                     spine.gameObject.GetComponent<StraightSpineBehavior>().DestroyStraightSpine();
                     // The destroyer goes with the first wall spine it reaches.
                     Destroy(this.gameObject);
+                    break;
                 }
             }
         }

@@ -23,6 +23,10 @@ public partial class CivilizationAggro : NetworkBehaviour
        {
             origHealth = damageController.health;
        }
+    }
+
+    void OnEnable()
+    {
        // Subscribes to a static event, so the matching unsubscribe in OnDisable is what stops a
        // destroyed instance from still being called when any shop breaks.
        ShopCaseBehavior.OnShopBroken += AggroSelf;
@@ -97,9 +101,10 @@ public partial class CivilizationAggro : NetworkBehaviour
                }
             }
 
-            // Chasing starts only when the target is below y = 50 or already is the sub.
-            if ((myTarget != null && myTarget.transform.position.y < 50) ||
-                (interactableSub != null && myTarget == interactableSub))
+            // Chasing starts only when a sub is found and the target is below y = 50 or already is
+            // the sub.
+            if (interactableSub != null && ((myTarget != null && myTarget.transform.position.y < 50) ||
+                myTarget == interactableSub))
             {
                float dist = (transform.position - interactableSub.transform.position).sqrMagnitude;
                // sqrMagnitude is compared, so 5 means a distance of about 2.24 units.

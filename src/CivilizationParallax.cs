@@ -27,10 +27,10 @@ public partial class CivilizationParallax : MonoBehaviour
 	            initialPosition = transform.position;
 	        }
        }
-       else
+       else if (parallaxLayer != 0)
        {
 	       // A larger parallaxLayer means less movement, e.g. 2 moves at half the camera's speed.
-	       // A value of 0 divides by zero.
+	       // A value of 0 leaves the object where it is.
 	       transform.position = initialPosition + ((interiorCamera.transform.position - initialCameraPosition) / parallaxLayer);
        }
     }

@@ -158,11 +158,14 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
         breathTimer = breathHoldingTime + GlobalStats.breathBooster;
         drownTimer = drownTime;
 
-        //Instantiate the two point checker objects
-        ulPointObj = Instantiate(pointCheckerPrefab, transform.position + ulPointOffset, Quaternion.identity);
-        ulPointObj.transform.parent = transform;
-        brPointObj = Instantiate(pointCheckerPrefab, transform.position + brPointOffset, Quaternion.identity);
-        brPointObj.transform.parent = transform;
+        //Instantiate the two point checker objects once; as children they stay with this object
+        if (ulPointObj == null)
+        {
+            ulPointObj = Instantiate(pointCheckerPrefab, transform.position + ulPointOffset, Quaternion.identity);
+            ulPointObj.transform.parent = transform;
+            brPointObj = Instantiate(pointCheckerPrefab, transform.position + brPointOffset, Quaternion.identity);
+            brPointObj.transform.parent = transform;
+        }
 
 
         // When AIDM is null, the water type keeps its previous or inspector value.
@@ -258,10 +261,10 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
         if (heartUI != null)
         {
             //set the value for heart image to display from total breathHoldingTime and current breathTimer
-            float currBreathHold = breathHoldingTime - breathTimer; // normalize between 0 and breathHoldingTime
-            float normBreathHold = currBreathHold / breathHoldingTime; // normalize between 0 and 1
+            float currBreathHold = breathHoldingTime + GlobalStats.breathBooster - breathTimer; // normalize between 0 and the boosted breathHoldingTime
+            float normBreathHold = currBreathHold / (breathHoldingTime + GlobalStats.breathBooster); // normalize between 0 and 1
             float breathImageIndex = heartUI.mySprites.Length - 1; // health/damage UI index
-            // Example: breathHoldingTime 10, breathTimer 4, 5 sprites gives (10-4)/10 = 0.6, times
+            // Example: breathHoldingTime 10, no booster, breathTimer 4, 5 sprites gives (10-4)/10 = 0.6, times
             // 4 = 2.4, which rounds to sprite 2.
             float calcImageIndex = normBreathHold * breathImageIndex; // the ui index to be displayed(float value)
             int roundedImageIndex = (int)Mathf.Round(calcImageIndex); // rounded ui index int value
@@ -333,7 +336,7 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
                 break;
             case 7:
                 //Golden Gift
-                if (isMyPlayer && !seaSick)
+                if (isMyPlayer && !jellySick)
                 {
                     JellySick();
                 }
@@ -347,13 +350,13 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
                 break;
             case 9:
                 //Ancient Flu
-                if (isMyPlayer && !seaSick)
+                if (isMyPlayer && !ancientSick)
                 {
                     AncientSick(true);
                 }
                 break;
             case 10:
-                if (isMyPlayer && !seaSick)
+                if (isMyPlayer && !madness)
                 {
                     Madness();
                 }

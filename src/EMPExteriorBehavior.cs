@@ -64,7 +64,7 @@ public partial class EMPExteriorBehavior : NetworkBehaviour
                     foreach (Collider2D coll in collisions)
                     {
 
-                        ExteriorEnemyHealth exteriorHealth = coll.transform.root.GetComponent<ExteriorEnemyHealth>();
+                        ExteriorEnemyHealth exteriorHealth = coll != null ? coll.transform.root.GetComponent<ExteriorEnemyHealth>() : null;
 
                         if (coll != null && exteriorHealth != null && !exteriorHealth.ignoreEMP)
                         {

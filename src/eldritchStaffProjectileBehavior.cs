@@ -118,6 +118,7 @@ public partial class eldritchStaffProjectileBehavior : MonoBehaviour
                     // Any contact with a listed tag ends the projectile, even when nothing takes
                     // damage, such as walls or doors.
                     Destroy(gameObject);
+                    break;
                 }
             }
         }
