@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The menus (M1-M10) as the start builds their scenes.
+// The menus as the start builds their scenes.
 public class MenuTests : GameTest
 {
 	// The next start of the program: a fresh world and fresh statics, on this test's save folder.

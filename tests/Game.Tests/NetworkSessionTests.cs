@@ -104,7 +104,7 @@ public class NetworkSessionTests : GameTest
 		return c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(c, args);
 	}
 
-	// N1, N7: Play, the play menu's Customization and Back buttons, and Customization's Back.
+	// The host follows the scene, and the game ends on each menu change: Play, the play menu's Customization and Back buttons, and Customization's Back.
 	[Fact]
 	public void HostFollowsTheMenuScenes()
 	{
@@ -142,7 +142,7 @@ public class NetworkSessionTests : GameTest
 		Assert.False(NetworkServer.active);
 	}
 
-	// N2
+	// Private addresses
 	[Fact]
 	public void PrivateAddressesListTheUpInterfaces()
 	{
@@ -157,7 +157,7 @@ public class NetworkSessionTests : GameTest
 		Assert.True(NetworkManagerBehavior.privateIPv6 == "Nil" || IPAddress.TryParse(NetworkManagerBehavior.privateIPv6, out any));
 	}
 
-	// N3: the web source answers (a local listener), else it refuses (a closed local port, as the start sets it) and the alternate source (a local listener) answers.
+	// Public address: the web source answers (a local listener), else it refuses (a closed local port, as the start sets it) and the alternate source (a local listener) answers.
 	[Theory]
 	[InlineData("web", "198.51.100.7", true, null)]
 	[InlineData("own address", "127.0.0.1", true, "Alternate public IP source succeeded!")]
@@ -196,7 +196,7 @@ public class NetworkSessionTests : GameTest
 		Assert.Equal(ready, manager.onlineReady);
 	}
 
-	// N4
+	// LAN host
 	[Fact]
 	public void LanHostBroadcastsItsLobby()
 	{
@@ -251,7 +251,7 @@ public class NetworkSessionTests : GameTest
 		Assert.False(mine.running);
 	}
 
-	// N5: the lobby hands the broadcast host's address to the manager, which joins it.
+	// Joining: the lobby hands the broadcast host's address to the manager, which joins it.
 	[Fact]
 	public void LanJoinConnectsToTheBroadcastHost()
 	{
@@ -352,7 +352,7 @@ public class NetworkSessionTests : GameTest
 		Assert.True(Manager.IsClientConnected());
 	}
 
-	// N6
+	// Game flow
 	[Fact]
 	public void HostLeadsThePlayersIntoTheGame()
 	{
@@ -456,7 +456,7 @@ public class NetworkSessionTests : GameTest
 		Assert.Equal(1, fired);
 	}
 
-	// N7
+	// Game end
 	[Theory]
 	[InlineData(false, false)]
 	[InlineData(true, false)]
@@ -499,7 +499,7 @@ public class NetworkSessionTests : GameTest
 		Assert.Equal("CustomizationScene", Scene);
 	}
 
-	// N8: the player added is counted once its Start has run.
+	// A bot makes room: the player added is counted once its Start has run.
 	[Fact]
 	public void AJoiningPlayerTakesTheNewestRemovableBotsPlace()
 	{
@@ -519,7 +519,7 @@ public class NetworkSessionTests : GameTest
 		Assert.Equal(new[] { a, fixedBot, human }, NetworkManagerBehavior.crewMembers);
 	}
 
-	// N9
+	// Player identity
 	[Fact]
 	public void LocalPlayerSendsItsIdentityAndState()
 	{
@@ -590,7 +590,7 @@ public class NetworkSessionTests : GameTest
 		finally { Console.SetOut(console); }
 	}
 
-	// N10: the server's updates reach the client's copy as the RPCs the server sends.
+	// Network transforms: the server's updates reach the client's copy as the RPCs the server sends.
 	[Fact]
 	public void ClientCopiesFollowTheServersTransforms()
 	{

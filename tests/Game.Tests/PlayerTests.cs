@@ -7,7 +7,7 @@ using Xunit;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
 
-// The player (JOBS.md G1-G6): the host's own player built as its prefab holds it.
+// The player: the host's own player built as its prefab holds it.
 public class PlayerTests : GameTest
 {
 	const int WaterLayer = 4;
@@ -159,7 +159,7 @@ public class PlayerTests : GameTest
 
 	static Text[] ChatLines() { return GameObject.Find("ChatPanel").GetComponentsInChildren<Text>(); }
 
-	// --- G1 drowning and afflictions ---
+	// --- drowning and afflictions ---
 
 	[Fact]
 	public void DrowningHurtsAndTheWaterAfflictsUntilCured()
@@ -221,7 +221,7 @@ public class PlayerTests : GameTest
 		DrownBehavior drown = player.GetComponentInChildren<DrownBehavior>();
 		Water(waterType);
 		RunSeeded(1.6f, SeedFor(r => r > chance && r < chance + 0.05f));
-		Assert.Equal(waterType == 7 ? 10 : 9, player.GetComponent<HealthController>().playerHealth);
+		Assert.Equal(waterType == AIDirectorBehavior.WaterType.Jellyfish ? 10 : 9, player.GetComponent<HealthController>().playerHealth);
 		Assert.False(drown.afflictionFaces[face].activeSelf);
 		Assert.False(Overlay(face));
 		RunSeeded(0.5f, SeedFor(r => r <= chance && r > chance - 0.05f));
@@ -255,7 +255,7 @@ public class PlayerTests : GameTest
 		Assert.False(GameControllerBehavior.canEarnDiseaseCheevo);
 	}
 
-	// --- G2 command wheel ---
+	// --- command wheel ---
 
 	static CommandWheelBehavior Wheel(CommandWheelBehavior.CommandWheelMessages lines)
 	{
@@ -324,7 +324,7 @@ public class PlayerTests : GameTest
 		Assert.Equal("Ann: Heal me!", Assert.Single(ChatLines()).text);
 	}
 
-	// --- G3 chat ---
+	// --- chat ---
 
 	[Fact]
 	public void ChatLinesReachTheChatInTheirSendersColours()
@@ -332,9 +332,9 @@ public class PlayerTests : GameTest
 		GameObject player = Host(PlayerPrefab());
 		GameObject other = Remote(new Vector3(3f, 0f));
 		Run(0.04f);
-		NetworkManagerBehavior.myPlayerNetworking.CallCmdCreateMessage("Ann: hi", 0, player.GetInstanceID());
-		other.GetComponent<PlayerNetworking>().CmdCreateMessage("Bob: hey", 0, other.GetInstanceID());
-		NetworkManagerBehavior.myPlayerNetworking.CallCmdCreateMessage("Ann: again", 0, player.GetInstanceID());
+		NetworkManagerBehavior.myPlayerNetworking.CallCmdCreateMessage("Ann: hi", (int)PlayerNetworking.ChatMessageType.PLAYER, player.GetInstanceID());
+		other.GetComponent<PlayerNetworking>().CmdCreateMessage("Bob: hey", (int)PlayerNetworking.ChatMessageType.PLAYER, other.GetInstanceID());
+		NetworkManagerBehavior.myPlayerNetworking.CallCmdCreateMessage("Ann: again", (int)PlayerNetworking.ChatMessageType.PLAYER, player.GetInstanceID());
 		Text[] lines = ChatLines();
 		Assert.Equal(new[] { "Ann: hi", "Bob: hey", "Ann: again" }, Array.ConvertAll(lines, l => l.text));
 		Assert.Equal(lines[0].color, lines[2].color);
@@ -359,7 +359,7 @@ public class PlayerTests : GameTest
 		Assert.Equal(new[] { Color.green, Color.red, Color.blue, Color.white, Color.red, Color.red }, Array.ConvertAll(ChatLines(), l => l.color));
 	}
 
-	// --- G4 weapons ---
+	// --- weapons ---
 
 	[Fact]
 	public void PliersRepairBreaksHurtEnemiesAndHealPlayersWithACooldown()
@@ -491,7 +491,7 @@ public class PlayerTests : GameTest
 		Assert.True(lone == null);
 	}
 
-	// --- G5 pickups ---
+	// --- pickups ---
 
 	[Fact]
 	public void DamageElixirRaisesThePickersDamageAndVanishes()
@@ -530,7 +530,7 @@ public class PlayerTests : GameTest
 		Assert.True(emp ? GameControllerBehavior.subStats.EMPRechargeUpgrade : GameControllerBehavior.subStats.duplicatorMod);
 	}
 
-	// --- G6 crouch check ---
+	// --- crouch check ---
 
 	[Fact]
 	public void CrouchCheckSeesOnlyCollidersOfItsLayersWithinItsRadius()

@@ -5,10 +5,10 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 
-// The rules and branches the world's jobs rest on.
+// The rules and branches the world rests on.
 public class WorldRulesTests : WorldTest
 {
-	// --- W1 ---
+	// --- sub interior ---
 	[Fact]
 	public void EMPRechargeLightShowsItsChargeAndPulsesWhileUncharged()
 	{
@@ -38,7 +38,7 @@ public class WorldRulesTests : WorldTest
 		Assert.Equal(1f, light.childLights.color.a);
 	}
 
-	// --- W3 ---
+	// --- towns ---
 	static void Town(params float[] xs)
 	{
 		Scene("ChatPanel");
@@ -73,7 +73,7 @@ public class WorldRulesTests : WorldTest
 	{
 		GameObject player = Host();
 		var health = player.GetComponent<HealthController>();
-		// The player's lungs and mouth: only their cure is used here (drowning is G1's).
+		// The player's lungs and mouth: only their cure is used here (drowning is the player tests').
 		var lungs = Child(player, "Lungs").AddComponent<DrownBehavior>();
 		lungs.enabled = false;
 		lungs.mouthScript = lungs.gameObject.AddComponent<MouthBehavior>();
@@ -183,7 +183,7 @@ public class WorldRulesTests : WorldTest
 		Assert.Equal(new Vector3(3, 101, 0), layer.transform.position);
 	}
 
-	// --- W4 ---
+	// --- interior enemies ---
 	[Theory]
 	[InlineData(1f, false, -1f)]
 	[InlineData(-1f, false, 1f)]
@@ -255,7 +255,7 @@ public class WorldRulesTests : WorldTest
 		Assert.True(enemy == null);
 	}
 
-	// --- W5 ---
+	// --- boss ---
 	[Fact]
 	public void BossAttacksSoonerAsItsHealthFalls()
 	{
@@ -302,7 +302,7 @@ public class WorldRulesTests : WorldTest
 		Assert.Equal(radial + allSpawn > 0, boss.GetComponent<Rigidbody2D>().angularVelocity == 0);
 	}
 
-	// --- W6 ---
+	// --- caves ---
 	[Fact]
 	public void SpawnPointPicksATypeUnlikeItsPartnersOrACaveWhenAlone()
 	{
@@ -381,7 +381,7 @@ public class WorldRulesTests : WorldTest
 		Assert.Equal(Vector2.zero, held.velocity);
 	}
 
-	// --- W7 ---
+	// --- object lifetimes and effects ---
 	[Theory]
 	[InlineData(0f, 0f, true)]
 	[InlineData(0f, 50f, false)]

@@ -195,7 +195,7 @@ public abstract class WorldTest : GameTest
 	protected static List<Rigidbody2D> Bolts() { return Object.FindObjectsOfType<Rigidbody2D>().Where(r => r.name.Contains("Bolt")).ToList(); }
 }
 
-// One test a job (W1-W7), through the game's code as the program joins it.
+// The world, one test a part, through the game's code as the program joins it.
 public class WorldTests : WorldTest
 {
 	[Fact]
