@@ -46,8 +46,8 @@ namespace NATTraversal {
 			networkPort = hostPort;
 			this.maxConnections = maxConnections;
 			if (StartHost() == null || !useUnityMatchmaking) return;
-			string name = externalIP + "|" + bindIP + "|" + externalIPv6 + "|" + "|" + hostPort + "|" + (natHelper != null ? natHelper.guid : 0);
-			matchID = NetworkMatch.Publish(this, name, maxConnections).networkId;
+			string matchName = externalIP + "|" + bindIP + "|" + externalIPv6 + "|" + "|" + hostPort + "|" + (natHelper != null ? natHelper.guid : 0);
+			matchID = NetworkMatch.Publish(this, matchName, maxConnections).networkId;
 		}
 
 		// Connects directly: to the internal address if a server listens there in the process, else the external one.

@@ -159,7 +159,7 @@ namespace UnityEngine
 			foreach (Component c in g.components.ToArray())
 				if (c is MonoBehaviour m) { Sleep(m); StopCoroutines(m, k => true); }
 			foreach (Transform t in g.transform.children.ToArray())
-				if (t.gameObject.self) Deactivate(t.gameObject);
+				if (t.gameObject.m_ActiveSelf) Deactivate(t.gameObject);
 		}
 
 		// Awake once, then OnEnable if enabled (the object is active).

@@ -7,7 +7,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool self = true, prefab, keep;
+		internal bool m_ActiveSelf = true, prefab, keep;
 
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
@@ -24,15 +24,15 @@ namespace UnityEngine
 			EngineLoop.objects.Add(this);
 		}
 
-		public bool activeSelf { get { return self; } }
+		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return !destroyed && ActiveChain && !transform.root.gameObject.prefab; } }
-		internal bool ActiveChain { get { return self && (transform.parent == null || transform.parent.gameObject.ActiveChain); } }
+		internal bool ActiveChain { get { return m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.ActiveChain); } }
 
 		public void SetActive(bool value)
 		{
-			if (self == value) return;
+			if (m_ActiveSelf == value) return;
 			bool was = activeInHierarchy;
-			self = value;
+			m_ActiveSelf = value;
 			EngineLoop.ActiveChanged(this, was);
 		}
 

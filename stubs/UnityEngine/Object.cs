@@ -70,7 +70,7 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject s, Dictionary<Object, Object> map)
 		{
 			var g = new GameObject(s.name);
-			g.self = false;
+			g.m_ActiveSelf = false;
 			g.tag = s.tag;
 			g.layer = s.layer;
 			map[s] = g;
@@ -84,7 +84,7 @@ namespace UnityEngine
 			{
 				GameObject k = CloneTree(t.gameObject, map);
 				k.transform.SetParent(g.transform, false);
-				k.self = t.gameObject.self;
+				k.m_ActiveSelf = t.gameObject.m_ActiveSelf;
 			}
 			return g;
 		}

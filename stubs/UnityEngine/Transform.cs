@@ -6,7 +6,7 @@ namespace UnityEngine
 	public class Transform : Component
 	{
 		internal readonly List<Transform> children = new List<Transform>();
-		Transform up;
+		Transform m_Parent;
 
 		internal Transform() { }
 
@@ -16,19 +16,19 @@ namespace UnityEngine
 
 		public Vector3 position
 		{
-			get { return up == null ? localPosition : up.ToWorld(localPosition); }
-			set { localPosition = up == null ? value : up.ToLocal(value); }
+			get { return m_Parent == null ? localPosition : m_Parent.ToWorld(localPosition); }
+			set { localPosition = m_Parent == null ? value : m_Parent.ToLocal(value); }
 		}
 		public Quaternion rotation
 		{
-			get { return up == null ? localRotation : up.rotation * localRotation; }
-			set { localRotation = up == null ? value : Quaternion.Inverse(up.rotation) * value; }
+			get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
+			set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 lossyScale { get { return up == null ? localScale : Vector3.Scale(up.lossyScale, localScale); } }
+		public Vector3 lossyScale { get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); } }
 
-		public Transform parent { get { return up; } set { SetParent(value, true); } }
-		public Transform root { get { Transform t = this; while (t.up != null) t = t.up; return t; } }
+		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
@@ -48,12 +48,12 @@ namespace UnityEngine
 
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
-			if ((object)p == up) return;
+			if ((object)p == m_Parent) return;
 			bool was = gameObject.activeInHierarchy;
 			Vector3 wp = position, ws = lossyScale;
 			Quaternion wr = rotation;
-			if (up != null) up.children.Remove(this);
-			up = p;
+			if (m_Parent != null) m_Parent.children.Remove(this);
+			m_Parent = p;
 			if (p != null) p.children.Add(this);
 			if (worldPositionStays)
 			{
@@ -64,17 +64,17 @@ namespace UnityEngine
 			EngineLoop.ActiveChanged(gameObject, was);
 		}
 
-		internal void Detach() { if (up != null) up.children.Remove(this); up = null; }
+		internal void Detach() { if (m_Parent != null) m_Parent.children.Remove(this); m_Parent = null; }
 
 		Vector3 ToWorld(Vector3 p)
 		{
 			Vector3 q = localPosition + localRotation * Vector3.Scale(localScale, p);
-			return up == null ? q : up.ToWorld(q);
+			return m_Parent == null ? q : m_Parent.ToWorld(q);
 		}
 
 		Vector3 ToLocal(Vector3 w)
 		{
-			Vector3 q = up == null ? w : up.ToLocal(w);
+			Vector3 q = m_Parent == null ? w : m_Parent.ToLocal(w);
 			return Divide(Quaternion.Inverse(localRotation) * (q - localPosition), localScale);
 		}
 

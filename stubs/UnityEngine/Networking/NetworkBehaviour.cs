@@ -33,20 +33,20 @@ namespace UnityEngine.Networking {
 		protected void SendCommandInternal(NetworkWriter writer, int channelId, string cmdName) { Deliver(writer, cmdName); }
 
 		// The message is: short size, short msgType, packed hash, netId, args. The reader is handed over at the args.
-		static void Deliver(NetworkWriter writer, string name) {
+		static void Deliver(NetworkWriter writer, string messageName) {
 			var reader = new NetworkReader(writer.ToArray());
 			reader.ReadInt16();
 			reader.ReadInt16();
 			int hash = (int)reader.ReadPackedUInt32();
 			NetworkInstanceId id = reader.ReadNetworkId();
 			KeyValuePair<Type, CmdDelegate> inv;
-			if (!invokers.TryGetValue(hash, out inv)) { Debug.LogError("Found no receiver for incoming [" + name + "] on " + id); return; }
+			if (!invokers.TryGetValue(hash, out inv)) { Debug.LogError("Found no receiver for incoming [" + messageName + "] on " + id); return; }
 			GameObject obj = ClientScene.FindLocalObject(id);
-			if (obj == null) { Debug.LogWarning("[" + name + "] sent to an object that is not spawned: " + id); return; }
+			if (obj == null) { Debug.LogWarning("[" + messageName + "] sent to an object that is not spawned: " + id); return; }
 			foreach (var b in obj.GetComponents<NetworkBehaviour>()) {
 				if (inv.Key.IsInstanceOfType(b)) { inv.Value(b, reader); return; }
 			}
-			Debug.LogError("[" + name + "] found no " + inv.Key.Name + " on " + obj.name);
+			Debug.LogError("[" + messageName + "] found no " + inv.Key.Name + " on " + obj.name);
 		}
 	}
 
