@@ -48,8 +48,8 @@ public class ChatTextColorPicker : MonoBehaviour {
         else
         {
             // Abs keeps a negative id a valid index, e.g. -7 with 5 colours gives 2.
-            int arrayValue = Mathf.Abs(id % chatColors.Count);
-            Color baseColor = chatColors[arrayValue];
+            int preferredIndex = Mathf.Abs(id % chatColors.Count);
+            Color baseColor = chatColors[preferredIndex];
             if(colorToIDs[baseColor].Count == 0)
             {
                 colorToIDs[baseColor].Add(id);
@@ -60,14 +60,14 @@ public class ChatTextColorPicker : MonoBehaviour {
             {
                 // If the preferred colour is taken, picks the least-used colour, preferring the
                 // earliest one on a tie.
-                int value = int.MaxValue;
+                int leastUsedCount = int.MaxValue;
                 Color bestColor = chatColors[0];
                 foreach(var entry in colorToIDs)
                 {
-                    if(entry.Value.Count < value)
+                    if(entry.Value.Count < leastUsedCount)
                     {
                         bestColor = entry.Key;
-                        value = entry.Value.Count;
+                        leastUsedCount = entry.Value.Count;
                     }
                 }
                 colorToIDs[bestColor].Add(id);

@@ -305,30 +305,30 @@ public partial class CivilizationDialog : NetworkBehaviour
             writer.Write(noMoreChat);
             return true;
         }
-        bool flag = false;
+        bool wroteDirtyBits = false;
         if ((base.syncVarDirtyBits & 1u) != 0u)
         {
-            if (!flag)
+            if (!wroteDirtyBits)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteDirtyBits = true;
             }
             writer.Write(myName);
         }
         if ((base.syncVarDirtyBits & 2u) != 0u)
         {
-            if (!flag)
+            if (!wroteDirtyBits)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteDirtyBits = true;
             }
             writer.Write(noMoreChat);
         }
-        if (!flag)
+        if (!wroteDirtyBits)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteDirtyBits;
     }
     public override void OnDeserialize(NetworkReader reader, bool initialState)
     {
@@ -338,12 +338,12 @@ public partial class CivilizationDialog : NetworkBehaviour
             noMoreChat = reader.ReadBoolean();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             myName = reader.ReadString();
         }
-        if ((num & 2) != 0)
+        if ((dirtyBits & 2) != 0)
         {
             noMoreChat = reader.ReadBoolean();
         }

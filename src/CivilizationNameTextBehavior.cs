@@ -97,7 +97,7 @@ public class CivilizationNameTextBehavior : MonoBehaviour
     {
         if (myText != null && !isTranslating && !translated)
         {
-            StartCoroutine(TranslatenameText());
+            StartCoroutine(TranslateNameText());
         }
     }
 
@@ -115,7 +115,7 @@ public class CivilizationNameTextBehavior : MonoBehaviour
     /// Fades alpha toward 0, swaps to the readable font while hidden, then fades back. The lerp is
     /// exponential, so it stops at 0.05 and 0.99 thresholds instead of waiting for exact values.
     /// </summary>
-    IEnumerator TranslatenameText()
+    IEnumerator TranslateNameText()
     {
         isTranslating = true;
 

@@ -87,7 +87,7 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
 
             GameObject hypoOverlay = GameObject.Find("HypothermiaOverlay");
             GameObject seaOverlay = GameObject.Find("SeaSickOverlay");
-            GameObject currseOverlay = GameObject.Find("CursedOverlay");
+            GameObject cursedOverlay = GameObject.Find("CursedOverlay");
             GameObject barnacleOverlay = GameObject.Find("BarnacleInfectionOverlay");
             GameObject bloodOverlay = GameObject.Find("BloodSickOverlay");
             GameObject oOverlay = GameObject.Find("OilSickOverlay");
@@ -100,7 +100,7 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
             //if the UI image isn't the right component, null
             this.hypothermiaOverlay = (hypoOverlay == null) ? null : hypoOverlay.GetComponent<Image>();
             this.seaSickOverlay = (seaOverlay == null) ? null : seaOverlay.GetComponent<Image>();
-            this.curseOverlay = (currseOverlay == null) ? null : currseOverlay.GetComponent<Image>();
+            this.curseOverlay = (cursedOverlay == null) ? null : cursedOverlay.GetComponent<Image>();
             this.barnacleOverlay = (barnacleOverlay == null) ? null : barnacleOverlay.GetComponent<Image>();
             this.bloodSickOverlay = (bloodOverlay == null) ? null : bloodOverlay.GetComponent<Image>();
             this.oilSickOverlay = (oOverlay == null) ? null : oOverlay.GetComponent<Image>();

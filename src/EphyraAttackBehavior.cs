@@ -234,7 +234,7 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
         myFollowBehavior.oscillate = true;
     }
 
-        GameObject CreateProjectile(Transform sp)
+        GameObject CreateProjectile(Transform spawnPoint)
         {
             GameObject projectile;
             // About projectileDamageChance of shots (25% by default) deal damage; the rest are the
@@ -247,11 +247,11 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
             {
                 projectile = Instantiate(projectileShortout);
             }
-        projectile.transform.position = sp.transform.position;
+        projectile.transform.position = spawnPoint.transform.position;
         Rigidbody2D projectileRb = projectile.GetComponent<Rigidbody2D>();
         // Shots fly outward along the line from the boss centre through the spawn point, so spawn
         // points must sit away from the centre.
-        Vector3 direction = (sp.transform.position - transform.position).normalized;
+        Vector3 direction = (spawnPoint.transform.position - transform.position).normalized;
         Vector3 velocity = direction * baseProjectileSpeed;
         projectileRb.velocity = velocity;
 

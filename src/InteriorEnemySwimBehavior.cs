@@ -370,13 +370,13 @@ public partial class InteriorEnemySwimBehavior : NetworkBehaviour {
         }
         myBreakFix.health = health;
 
-        GameObject injected = SpawnInjectedObject(targetSubTentacle, breakFix.transform.position);
+        GameObject injectedObject = SpawnInjectedObject(targetSubTentacle, breakFix.transform.position);
         if(targetSubTentacle != null)
         {
             // Set right away so the break never has a frame without its tentacle flag.
             myBreakFix.hasTentacle = true; //Ensures no speed debuff only 1 frame after instantiating the object
         }
-        injected.GetComponent<InjectedObjectBehavior>().myBreak = breakFix.GetComponent<BreakBehavior>();
+        injectedObject.GetComponent<InjectedObjectBehavior>().myBreak = breakFix.GetComponent<BreakBehavior>();
         // The short delay lets the spawned objects settle before this enemy is removed from all
         // clients.
         yield return new WaitForSeconds(.333f);

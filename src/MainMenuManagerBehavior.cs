@@ -39,7 +39,7 @@ public partial class MainMenuManagerBehavior : MonoBehaviour {
 	private GameObject leaderBoards;
 	private GameObject help;
 	private GameObject gamepadControls;
-	private GameObject keypadControls;
+	private GameObject keyboardControls;
 	private GameObject curtains;
 
 
@@ -92,8 +92,8 @@ public partial class MainMenuManagerBehavior : MonoBehaviour {
 		gamepadControls = GameObject.Find ("GamepadControlWindow");
 		gamepadControls.SetActive (false);
 
-		keypadControls = GameObject.Find ("ControlsWindow");
-		keypadControls.SetActive (false);
+		keyboardControls = GameObject.Find ("ControlsWindow");
+		keyboardControls.SetActive (false);
 
 
 
@@ -582,7 +582,7 @@ public partial class MainMenuManagerBehavior : MonoBehaviour {
 	}
 
 	public void KeyboardControlsOn() {
-		keypadControls.SetActive (true);
+		keyboardControls.SetActive (true);
 	}
 
 	public void GamepadControlsOff() {
@@ -590,6 +590,6 @@ public partial class MainMenuManagerBehavior : MonoBehaviour {
 	}
 
 	public void KeyboardControlsOff() {
-		keypadControls.SetActive (false);
+		keyboardControls.SetActive (false);
 	}
 }

@@ -167,7 +167,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     //Read Stuff
     NetworkStream stream;
 
-    NetworkStream steamv4;
+    NetworkStream streamv4;
 
     NetworkStream streamv6;
 
@@ -852,11 +852,11 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     }
 
     private IEnumerator CheckForMiscellaneousOnlineConnectionTimeout() {
-        int numTimesIeratorWasRun = 0;
+        int numTimesIteratorWasRun = 0;
         // A single 20-second wait, not a loop, so the counter always logs 1.
         yield return new WaitForSeconds(20f);
-        numTimesIeratorWasRun++;
-        Debug.Log("Finished waiting for miscellaneous connection timeout " + numTimesIeratorWasRun + "time(s).");
+        numTimesIteratorWasRun++;
+        Debug.Log("Finished waiting for miscellaneous connection timeout " + numTimesIteratorWasRun + "time(s).");
         // ranMultiClientConnect is set by OnMultiClientConnect and OnClientConnect; if neither has
         // run by now, the attempt counts as timed out.
         if (!ranMultiClientConnect) {
@@ -945,7 +945,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
                             continue;
                         }
 
-                        var toReceive = m.gameObject;
+                        var bodyToMove = m.gameObject;
                         // Dead monsters that live once stay where they are. Others are moved by
                         // their skeleton, since that is the body players see.
                         if (health.dead) {
@@ -954,13 +954,13 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
                                 continue;
                             } else {
                                 //This is the skeleton object. Use this instead of the main object, since it is going to be the visible "body".
-                                toReceive = health.skeletonInstance;
+                                bodyToMove = health.skeletonInstance;
                             }
                         }
 
                         //Yes, we use the interior hatch position because that is where the subroot, petard chamber etc are because
                         //we changed locations in the 'seamless' transition. HatchBehavior is now the ladder position exactly below the dock.
-                        toReceive.transform.position = GameControllerBehavior.hatchBehavior.gameObject.transform.position;
+                        bodyToMove.transform.position = GameControllerBehavior.hatchBehavior.gameObject.transform.position;
                     }
 
                     //Tell everyone to go back to the sub

@@ -35,7 +35,7 @@ public class PliersBehavior : WeaponParent
         {
             foreach (Collider2D collider in collisions)
             {
-                if (collider != null && collider.gameObject.activeSelf && bsu.Contains(collider.gameObject.tag))
+                if (collider != null && collider.gameObject.activeSelf && interactableTags.Contains(collider.gameObject.tag))
                 {
                     // Break and Dent objects get repair amounts, then fall through to the damage
                     // branch below as well, since their tags are not player tags.

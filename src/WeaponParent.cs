@@ -15,7 +15,7 @@ public class WeaponParent : MonoBehaviour
 	public float swingTime = 0.3f;
 	public float maxChargeMultiplier = 3f; // holding 1 s adds 1, up to this
 
-	protected HashSet<string> bsu;
+	protected HashSet<string> interactableTags;
 	float chargeTime;
 	bool charging;
 	float chargeMultiplier = 1f;
@@ -27,7 +27,7 @@ public class WeaponParent : MonoBehaviour
 		{
 			myPlayer = transform.root.gameObject;
 		}
-		bsu = SetInteractableObjects();
+		interactableTags = SetInteractableObjects();
 	}
 
 	void Update()
