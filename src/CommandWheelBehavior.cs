@@ -244,8 +244,8 @@ public partial class CommandWheelBehavior : MonoBehaviour {
 
 		//if the message isn't only composed of the player name/colon, send it.
 		if (completeMessage.IndexOf (':') < completeMessage.Length - 1) {
-			// Channel 0, tagged with the local player's instance id.
-			NetworkManagerBehavior.myPlayerNetworking.CallCmdCreateMessage (messageToNet, 0, NetworkManagerBehavior.myLocalPlayer.GetInstanceID());
+			// A player's message, tagged with the local player's instance id.
+			NetworkManagerBehavior.myPlayerNetworking.CallCmdCreateMessage (messageToNet, (int)PlayerNetworking.ChatMessageType.PLAYER, NetworkManagerBehavior.myLocalPlayer.GetInstanceID());
 		}
 	}
 

@@ -33,8 +33,8 @@ public partial class CurrentLineBehavior : MonoBehaviour {
 	void PushRigidbody(Rigidbody2D rb) {
 		// The push direction is parentAngle minus 90 degrees, e.g. 90 gives (1, 0), pushing along
 		// +X.
-		float pushDirX = Mathf.Cos (0.017453292f * (parentAngle - 90f));
-		float pushDirY = Mathf.Sin (0.017453292f * (parentAngle - 90f));
+		float pushDirX = Mathf.Cos (Mathf.Deg2Rad * (parentAngle - 90f));
+		float pushDirY = Mathf.Sin (Mathf.Deg2Rad * (parentAngle - 90f));
 
 		normPushDir = new Vector2 (pushDirX, pushDirY);
 

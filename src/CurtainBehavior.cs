@@ -13,7 +13,7 @@ public partial class CurtainBehavior : MonoBehaviour {
     // Update is called once per frame
     void Update() {
         // Outside these conditions the animator keeps whatever open state it last had.
-        if (!LobbyManagerBehavior.gameStarting && NetworkManager.singleton != null && ((NetworkManagerBehavior)NetworkManager.singleton.GetComponent<NetworkManagerBehavior>()).IsClientConnected()) {
+        if (!LobbyManagerBehavior.gameStarting && NetworkManager.singleton != null && NetworkManager.singleton.GetComponent<NetworkManagerBehavior>().IsClientConnected()) {
             if (!MidGameJoiningHandler.keepCurtainsClosed) {
                 anim.SetBool("open", true);
             } else {

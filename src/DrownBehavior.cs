@@ -369,7 +369,7 @@ public partial class DrownBehavior : MonoBehaviour, IMainSceneChange {
     void TakeDamage()
     {
         //if in a drowning state and in proper water to drown in
-        if (isDrowning && GameControllerBehavior.AIDM.currentWaterType != 7)
+        if (isDrowning && GameControllerBehavior.AIDM.currentWaterType != AIDirectorBehavior.WaterType.Jellyfish)
         {
             PlayerNetworking pNet = player.GetComponent<PlayerNetworking>();
             //apply damage to player health

@@ -136,8 +136,7 @@ public partial class EMPExteriorBehavior : NetworkBehaviour
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool retVal = false;
-        return retVal;
+        return false;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -114,9 +114,7 @@ public class EMPRechargeUpgradeBehavior : UpgradePickupBehavior
     }
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool retVal = false;
-        bool result = base.OnSerialize(writer, forceAll);
-        return retVal | result;
+        return base.OnSerialize(writer, forceAll);
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -159,10 +159,8 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
         yield return StartCoroutine(WaitForWindUp());
 
         // Loop through our list of electricity spawn points to spawn
-        Transform[] spawnPointList = electricitySpawnPoints;
-        for (int i = 0; i < spawnPointList.Length; i++)
+        foreach (Transform spawnPoint in electricitySpawnPoints)
         {
-            Transform spawnPoint = spawnPointList[i];
             GameObject projectile = CreateProjectile(spawnPoint);
             NetworkServer.Spawn(projectile);
             // Radial fires one spawn point at a time, so a full round takes spawn count ×
@@ -180,10 +178,8 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
 
         yield return StartCoroutine(WaitForWindUp());
 
-        Transform[] spawnPointList = electricitySpawnPoints;
-        for (int i = 0; i < spawnPointList.Length; i++)
+        foreach (Transform spawnPoint in electricitySpawnPoints)
         {
-            Transform spawnPoint = spawnPointList[i];
             GameObject projectile = CreateProjectile(spawnPoint);
             projectiles.Add(projectile);
         }
@@ -219,10 +215,8 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
                 myRB.AddTorque(spinAcceleration);
             }
 
-            Transform[] spawnPointList = electricitySpawnPoints;
-            for (int j = 0; j < spawnPointList.Length; j++)
+            foreach (Transform spawnPoint in electricitySpawnPoints)
             {
-                Transform spawnPoint = spawnPointList[j];
                 GameObject projectile = CreateProjectile(spawnPoint);
                 NetworkServer.Spawn(projectile);
             }
@@ -322,8 +316,7 @@ public partial class EphyraAttackBehavior : NetworkBehaviour
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool retVal = false;
-        return retVal;
+        return false;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

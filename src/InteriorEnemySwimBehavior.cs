@@ -390,7 +390,7 @@ public partial class InteriorEnemySwimBehavior : NetworkBehaviour {
     {
         if (isServer)
         {
-            GameObject myObjectCopy = Instantiate(prefab) as GameObject;
+            GameObject myObjectCopy = Instantiate(prefab);
             // Spawning on the server is what makes the copy exist on clients. Without a server it
             // returns null, which callers here do not check.
             NetworkServer.Spawn(myObjectCopy);
@@ -415,7 +415,7 @@ public partial class InteriorEnemySwimBehavior : NetworkBehaviour {
     {
         if (isServer)
         {
-            GameObject myObjectCopy = Instantiate(prefab, position, Quaternion.identity) as GameObject;
+            GameObject myObjectCopy = Instantiate(prefab, position, Quaternion.identity);
             NetworkServer.Spawn(myObjectCopy);
             return myObjectCopy;
         }

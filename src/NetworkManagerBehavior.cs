@@ -923,8 +923,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
 
                 //Hax, check to see if none of the players think they are still in a cave
                 bool noPlayersInCave = true;
-                var pList = allPlayersInGame;
-                foreach (var pl in pList) {
+                foreach (var pl in allPlayersInGame) {
                     var handleCaves = pl.GetComponent<HandleCaves>();
                     if (handleCaves != null && handleCaves.inCave) {
                         noPlayersInCave = false;
@@ -988,13 +987,13 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
     }
 
     public GameObject MakeCaveEnemy(GameObject enemyPrefab, Vector3 pos) {
-        GameObject enemy = Instantiate(enemyPrefab, pos, Quaternion.identity) as GameObject;
+        GameObject enemy = Instantiate(enemyPrefab, pos, Quaternion.identity);
         NetworkServer.Spawn(enemy);
         return enemy;
     }
 
     public GameObject MakeCaveTreasure(GameObject treasurePrefab, Vector3 pos) {
-        GameObject treasure = Instantiate(treasurePrefab, pos, Quaternion.identity) as GameObject;
+        GameObject treasure = Instantiate(treasurePrefab, pos, Quaternion.identity);
         NetworkServer.Spawn(treasure);
         return treasure;
     }
@@ -1571,8 +1570,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         gettingSecondaryIP = true;
         TechLogCanvasBehavior.SetDisplayString("First attempt to get public IP failed. Trying alternate source now...", 120);
         IPFetcher = new TcpClient();
-        string hostname = alternateIPSourceAddress;
-        IPFetcher.BeginConnect(hostname, alternateIPSourcePort, new AsyncCallback(ReadAlternateExternalIP), null);
+        IPFetcher.BeginConnect(alternateIPSourceAddress, alternateIPSourcePort, new AsyncCallback(ReadAlternateExternalIP), null);
         Debug.Log("Beginning external IP connection.");
     }
 
@@ -1707,8 +1705,7 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
             int numBots = 0;
 
             // Only bots marked removable count toward the total and are eligible for removal.
-            List<GameObject> theCrewMembers = crewMembers;
-            foreach (var gO in theCrewMembers) {
+            foreach (var gO in crewMembers) {
                 var c = gO.GetComponent<CrewMember>();
                 if (c != null && c.isBot && c.canRemove) {
                     numBots++;
@@ -1853,8 +1850,6 @@ public partial class NetworkManagerBehavior : NATTraversal.NetworkManager {
         if (success) {
             int numMatches = matchList.Count;
             if (numMatches > 0) {
-
-                string hostGUIDString = hostGUID.ToString();
 
                 string extIP, intIP, extIPv6, intIPv6;
                 int dcPort;

@@ -7,7 +7,6 @@ using UnityEngine.Networking;
 /// </summary>
 public class PlayerNetworking : NetworkBehaviour {
 
-	// PLAYER is 0: the command wheel sends its chat as type 0.
 	public enum ChatMessageType {PLAYER, BOT, NPC, TIMETRAVELER, ATLANTEAN, ODOBENIAN, GHOSTPIRATE, LAMPREY, BARNACLE, TIKI, AURELIAN, GIGER, EGYPTIAN, SCHOLAR};
 
 	// A chat line: Text + ChatTextColorPicker, placed under the scene's "ChatPanel".

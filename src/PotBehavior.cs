@@ -28,7 +28,7 @@ public class PotBehavior : WeaponParent
             foreach (Collider2D collider in collisions)
             {
                 //we'd be colliding with our host player in cases, so we gotta skip them
-                if (collider != null && collider.gameObject.activeSelf && collider.gameObject.activeSelf && interactableTags.Contains(collider.gameObject.tag) && !IsAttachedToSelf(collider.gameObject))
+                if (collider != null && collider.gameObject.activeSelf && interactableTags.Contains(collider.gameObject.tag) && !IsAttachedToSelf(collider.gameObject))
                 {
                     IDamageable damageObject = collider.gameObject.GetComponent<IDamageable>();
                     if (damageObject == null && collider.gameObject.tag == "InteriorEnemy")
