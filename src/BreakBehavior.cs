@@ -5,15 +5,14 @@ public class BreakBehavior : MonoBehaviour, IDamageable
 {
 	public int health = 60;
 	public bool hasTentacle;
-	float canHitTime; // a hit shuts the can-hit gate for about one swing
+	CanHitGate canHit;
 
 	public void ApplyDamage(int damageRef, bool isMyPlayerRef, Vector3 locationRef, GameObject damageSourceRef, bool overrideCanHitRef = false)
 	{
-		if (!overrideCanHitRef && Time.time < canHitTime)
+		if (!canHit.Pass(overrideCanHitRef))
 		{
 			return;
 		}
-		canHitTime = Time.time + 0.3f;
 		health -= damageRef;
 		if (health <= 0)
 		{

@@ -7,7 +7,7 @@ public class HealthController : MonoBehaviour, IDamageable
 	public int maxHealth = 10;
 	public int playerHealth;
 	public bool cursed; // a cursed player cannot be healed
-	float canHitTime; // a hit shuts the can-hit gate for about one swing
+	CanHitGate canHit;
 
 	public int playerHealthActual
 	{
@@ -25,11 +25,10 @@ public class HealthController : MonoBehaviour, IDamageable
 		{
 			return;
 		}
-		if (!overrideCanHitRef && Time.time < canHitTime)
+		if (!canHit.Pass(overrideCanHitRef))
 		{
 			return;
 		}
-		canHitTime = Time.time + 0.3f;
 		playerHealth = Mathf.Max(playerHealth - damageRef, 0);
 		if (damageRef < 0)
 		{
